@@ -154,9 +154,10 @@ namespace MacMBoxExport
 						{
 							NodeObj.State = StateUnchecked;
 						}
-						// Pushes the new state down to every descendant, then reloads so all cells
-						// are rebuilt from the node states.
+						// Pushes the new state down to every descendant and up through the parents,
+						// then reloads so all cells are rebuilt from the node states.
 						ShowAllNodes(NodeObj, NodeObj.State);
+						ShowAllParent(NodeObj.Parent, NodeObj.State);
 						outlineView.ReloadData();
 					};
 				}

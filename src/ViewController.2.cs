@@ -3,19 +3,15 @@ using System;
 using System.Text;
 using Aspose.Email.Mapi;
 using Microsoft.Identity.Client;
-using Aspose.Email.Mbox;
 using System.Data.Common;
 using Foundation;
 using System.Net.Http;
-using Aspose.Email.Live.Demos.UI.Models.Request;
 using System.Net.Http.Headers;
-using Aspose.Email.Live.Demos.UI.Models.Response;
 using iText.Kernel.Pdf;
 using iText.Layout;
 using iText.Layout.Element;
 using Aspose.Email;
 using Aspose.Email.Storage.Mbox;
-using Image = iText.Layout.Element.Image;
 
 
 namespace MacMBoxExport

@@ -5,20 +5,11 @@ using System.IO;
 using System.Diagnostics;
 
 using System.Collections.Generic;
-using Aspose.Email.Storage.Pst;
-using Aspose.Email.Storage;
 using Aspose.Email;
 using Aspose.Email.Storage.Mbox;
 using Aspose.Email.Mapi;
 
 
-using Aspose.Words;
-using Aspose.Words.Drawing;
-using Aspose.Words.Saving;
-using Aspose.Words.Loading;
-using Aspose.Words.Replacing;
-using Aspose.Words.Layout;
-using Aspose.Words.Rendering;
 
 namespace MacMBoxExport
 {

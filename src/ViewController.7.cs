@@ -488,9 +488,10 @@ namespace MacMBoxExport
 			{
 				if (TabView.Selected == Tab2)
 				{
-						// All four lists are cleared before GetSelectedItems refills them from
+						// All five lists are cleared before GetSelectedItems refills them from
 						// nodeTree, so items from a previous pass are not carried over.
 						inputListFin.Clear();
+						inputListFinRoot.Clear();
 						inputListFinGTakeName.Clear();
 						inputListFinGTakeFlag.Clear();
 						inputListFullDirPath.Clear();

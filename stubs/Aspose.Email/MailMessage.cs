@@ -136,20 +136,22 @@ namespace Aspose.Email
 			var mime = new MimeMessage();
 			if (!string.IsNullOrEmpty(msg.TransportMessageHeaders))
 			{
+				// The original header block, less the parts that describe the old body.
 				using var headers = new MemoryStream(Encoding.UTF8.GetBytes(msg.TransportMessageHeaders.TrimEnd() + "\r\n\r\n"));
+				mime.Headers.Clear();
 				foreach (Header header in HeaderList.Load(headers).Where(h => !h.Field.StartsWith("Content-", StringComparison.OrdinalIgnoreCase) && h.Id != HeaderId.MimeVersion))
 					mime.Headers.Add(header);
 			}
-			mime.Subject = msg.Subject ?? "";
-			mime.From.Clear();
-			mime.From.Add(new MailboxAddress(msg.Sender?.DisplayName ?? "", msg.Sender?.Email ?? ""));
-			mime.To.Clear();
-			mime.Cc.Clear();
-			foreach (var recipient in msg.Recipients)
-				(recipient.Type == MsgReader.Outlook.RecipientType.Cc ? mime.Cc : mime.To).Add(new MailboxAddress(recipient.DisplayName ?? "", recipient.Email ?? ""));
-			if (msg.SentOn.HasValue)
-				mime.Date = msg.SentOn.Value;
-			var builder = new BodyBuilder { TextBody = msg.BodyText, HtmlBody = msg.BodyHtml };
+			else
+			{
+				mime.Subject = msg.Subject ?? "";
+				mime.From.Add(new MailboxAddress(msg.Sender?.DisplayName ?? "", msg.Sender?.Email ?? ""));
+				foreach (var recipient in msg.Recipients)
+					(recipient.Type == MsgReader.Outlook.RecipientType.Cc ? mime.Cc : mime.To).Add(new MailboxAddress(recipient.DisplayName ?? "", recipient.Email ?? ""));
+				if (msg.SentOn.HasValue)
+					mime.Date = msg.SentOn.Value;
+			}
+			var builder = new BodyBuilder { TextBody = string.IsNullOrEmpty(msg.BodyText) ? null : msg.BodyText, HtmlBody = string.IsNullOrEmpty(msg.BodyHtml) ? null : msg.BodyHtml };
 			foreach (var attachment in msg.Attachments.OfType<MsgReader.Outlook.Storage.Attachment>())
 			{
 				MimeEntity part = attachment.IsInline && builder.HtmlBody != null

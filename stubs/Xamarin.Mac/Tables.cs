@@ -84,7 +84,7 @@ namespace AppKit
 		internal override string Describe()
 		{
 			var lines = DrawRows().Select((row, index) =>
-				(SelectedRows.Contains((nuint)index) ? "> " : "  ") + new string(' ', 2 * row.depth) + string.Join(" | ", row.views.Select(CellText)));
+				(SelectedRows.Contains((nuint)index) ? "* " : "  ") + new string(' ', 2 * row.depth) + string.Join(" | ", row.views.Select(CellText)));
 			return $"{DrawRows().Count} rows" + string.Concat(lines.Select(l => "\n" + l));
 		}
 

@@ -102,12 +102,13 @@ namespace MacMBoxExport
                                 // inputOSTFilesList.
                                 if (fi.Length <= 0)
                                     continue;
-                                Node tempparentNode4 = nodeTree;
+                                Node tempparentNode4 = newParentNode3;
                                 int index = 0;
-                                // When FindNode returns 1, building resumes from the node it
-                                // handed back and from split index `index`, so only the missing
-                                // folder levels are added. Any other result rebuilds the chain
-                                // from the directory node.
+                                // The search starts at this input's directory node. When FindNode
+                                // returns 1, building resumes from the node it handed back and
+                                // from split index `index`, so only the missing folder levels are
+                                // added. Any other result rebuilds the chain from the directory
+                                // node.
                                 int retVal = FindNode(ref tempparentNode4, newpath, subPath, ref index);
                                 Node tempParentNode2 = newParentNode;
                                 // A null split aborts the whole scan with 1, not just this file.

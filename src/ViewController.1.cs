@@ -86,7 +86,7 @@ namespace MacMBoxExport
 		string strOffice365URINameTarget = "";
 		int iAsyncThreadRet = 0;
 
-		static readonly string CONFIGFILEPATH = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
+		static readonly string CONFIGFILEPATH = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify) + "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
 		static readonly string CONFIGFILENAMEWITHPATH = CONFIGFILEPATH + "/" + Constants.CONFIGFILE;
 
 		public ViewController(IntPtr handle) : base(handle)

@@ -62,7 +62,6 @@ namespace Foundation
 	{
 		public string Path { get; }
 		public NSUrl(string path) { Path = path; }
-		public override string ToString() => Path;
 	}
 
 	public struct NSRange

@@ -73,7 +73,7 @@ namespace AppKit
 		/// <summary>The next input line for a modal panel; null at the end of input.</summary>
 		internal static string ReadAnswer()
 		{
-			string line = typed != null ? typed.Take() : Console.In.ReadLine();
+			string line = typed != null ? Take(typed.Take()) : Console.In.ReadLine();
 			if (line != null && Console.IsInputRedirected)
 				Console.WriteLine("> " + line);
 			return line;
@@ -86,6 +86,14 @@ namespace AppKit
 			string line;
 			while (!typed.TryTake(out line, 50))
 				RunQueued();
+			return Take(line);
+		}
+
+		/// <summary>The end of input stays there for whoever reads next.</summary>
+		static string Take(string line)
+		{
+			if (line == null)
+				typed.Add(null);
 			return line;
 		}
 
@@ -241,7 +249,7 @@ namespace AppKit
 		{
 			NSViewController source = sender.Owner;
 			var destination = (NSViewController)source.Storyboard.Instantiate(sender.SegueDestination);
-			source.PrepareForSegue(new NSStoryboardSegue(sender.SegueIdentifier, source, destination), sender);
+			source.PrepareForSegue(new NSStoryboardSegue(sender.SegueIdentifier, destination), sender);
 			source.PresentViewControllerAsSheet(destination);
 		}
 

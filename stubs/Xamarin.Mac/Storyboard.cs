@@ -79,13 +79,11 @@ namespace AppKit
 	public class NSStoryboardSegue : NSObject
 	{
 		public string Identifier { get; }
-		public NSObject SourceController { get; }
 		public NSObject DestinationController { get; }
 
-		public NSStoryboardSegue(string identifier, NSObject source, NSObject destination)
+		public NSStoryboardSegue(string identifier, NSObject destination)
 		{
 			Identifier = identifier;
-			SourceController = source;
 			DestinationController = destination;
 		}
 	}
@@ -101,9 +99,6 @@ namespace AppKit
 			new NSStoryboard(XDocument.Load(Path.Combine(AppContext.BaseDirectory, name + ".storyboard")));
 
 		public NSObject InstantiateInitialController() => Instantiate((string)document.Root.Attribute("initialViewController"));
-
-		public NSObject InstantiateControllerWithIdentifier(string identifier) =>
-			Instantiate((string)Controllers().First(e => (string)e.Attribute("storyboardIdentifier") == identifier).Attribute("id"));
 
 		IEnumerable<XElement> Controllers() => document.Root.Descendants("scene").SelectMany(s => s.Element("objects").Elements());
 

@@ -28,6 +28,7 @@ namespace MacMBoxExport.Tests
 				RedirectStandardError = true,
 			};
 			start.Environment["HOME"] = Home;
+			start.Environment["TMPDIR"] = Home;
 			start.Environment.Remove("XDG_CONFIG_HOME");
 			foreach (var (name, value) in environment)
 				start.Environment[name] = value;

@@ -97,6 +97,24 @@ namespace MacMBoxExport.Tests
 		}
 
 		[Fact]
+		public void Export_KeepsAnInlineImageWithItsHtmlBody()
+		{
+			using var app = new App();
+			string inline = "From: Ann <ann@example.com>\nTo: bob@example.com\nSubject: Inline\nDate: Thu, 4 Jan 2024 10:00:00 +0000\nMIME-Version: 1.0\n" +
+				"Content-Type: multipart/related; boundary=\"rel\"\n\n--rel\nContent-Type: text/html; charset=utf-8\n\n<p>Picture <img src=\"cid:pic1@example.com\"></p>\n" +
+				"--rel\nContent-Type: image/png; name=\"pic.png\"\nContent-ID: <pic1@example.com>\nContent-Disposition: inline; filename=\"pic.png\"\n" +
+				"Content-Transfer-Encoding: base64\n\niVBORyBmYWtlIGltYWdlIGRhdGE=\n--rel--\n";
+			Mbox.Write(app.Data + "/Inbox.mbox", inline, JobTests.A);
+			app.Run(JobTests.Scan("{data}/Inbox.mbox") + JobTests.Export());
+			string written = File.ReadAllText(Path.Combine(app.Exported, "data", "Inbox", "Inbox.mbox"));
+			Assert.Equal(2, Mbox.Count(Path.Combine(app.Exported, "data", "Inbox", "Inbox.mbox")));
+			Assert.Contains("Subject: Inline\n", written);
+			Assert.Contains("<p>Picture <img src=\"cid:pic1@example.com\"></p>", written);
+			Assert.Contains("Content-Id: <pic1@example.com>\n", written);
+			Assert.Contains("\niVBORyBmYWtlIGltYWdlIGRhdGE=\n", written);
+		}
+
+		[Fact]
 		public void Trial_WritesTheFirst25MailsOfAFile()
 		{
 			using var app = new App();

@@ -196,8 +196,8 @@ namespace MacMBoxExport.Tests
 			app.Run(Scan("{data}/Inbox.mbox") + Export() + "show StopButton\nclick StopButton\nclick Help\nclick Buy\nclick Support\n");
 			Assert.StartsWith("\"Show Report\"", app.Shown("StopButton")[0]);
 			string errors = app.Log("MBOXDuplicateRemoverErrorLog.txt");
-			foreach (string handed in new[] { app.LogFolder + "/SavingLog.txt' ", "'https://example.com/help'", "'https://example.com/buy'", "'https://example.com/support'" })
-				Assert.Contains("An error occurred trying to start process '".TrimEnd('\'') + (handed.StartsWith("'") ? handed : "'" + handed), errors);
+			foreach (string handed in new[] { app.LogFolder + "/SavingLog.txt", "https://example.com/help", "https://example.com/buy", "https://example.com/support" })
+				Assert.Contains($"An error occurred trying to start process '{handed}'", errors);
 		}
 
 		[Fact]

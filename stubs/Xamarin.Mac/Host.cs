@@ -23,9 +23,9 @@ namespace AppKit
 {
 	public class NSApplication : NSObject
 	{
+		/// <summary>Makes sure the user's Desktop folder exists, as it always does on macOS.</summary>
 		public static void Init()
 		{
-			Host.MainThread = Thread.CurrentThread;
 			Environment.GetFolderPath(Environment.SpecialFolder.Desktop, Environment.SpecialFolderOption.Create);
 		}
 
@@ -49,7 +49,6 @@ namespace AppKit
 		static readonly List<NSViewController> sheets = new List<NSViewController>();
 		static BlockingCollection<string> typed;
 
-		internal static Thread MainThread;
 		internal static NSWindow Window;
 		internal static NSViewController Main;
 

@@ -128,7 +128,7 @@ namespace MacMBoxExport.Tests
 		{
 			using var app = new App();
 			Mbox.Write(app.Data + "/Inbox.mbox", Mbox.Mail(body: "one"), Mbox.Mail(body: "two"));
-			app.Run(Scan("{data}/Inbox.mbox") + "click NextButton\nclick DupHelp\n\nclick MainDCheck\nclick BodyCheck\nshow FromCheck\n" + Export().Substring("click NextButton\n".Length) + "show Tab4Table\n");
+			app.Run(Scan("{data}/Inbox.mbox") + Export("click DupHelp\n\nclick MainDCheck\nclick BodyCheck\nshow FromCheck\n") + "show Tab4Table\n");
 			Assert.Contains("alert Informational: Help | Search Duplicates within the folder(s)", app.Output);
 			Assert.Contains("state=On enabled=True", app.Shown("FromCheck")[0]);
 			Assert.Equal(new[] { "1 rows", app.Data + "/Inbox.mbox | * | 1 | Complete" }, App.Counted(app.Shown("Tab4Table")));

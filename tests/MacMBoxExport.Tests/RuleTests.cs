@@ -56,15 +56,15 @@ namespace MacMBoxExport.Tests
 		public void Criterion_AloneMakesMailsThatShareItDuplicates(string criterion)
 		{
 			using var app = new App();
-			string Mail(int n, bool shared) => Mbox.Mail($"P{n} <p{n}@example.com>", $"q{n}@example.com", $"Subject {n}", $"Body {n}", $"Mon, {n} Jan 2024 10:00:00 +0000", $"c{n}@example.com", attachment: "data" + n);
+			string Mail(int n) => Mbox.Mail($"P{n} <p{n}@example.com>", $"q{n}@example.com", $"Subject {n}", $"Body {n}", $"Mon, {n} Jan 2024 10:00:00 +0000", $"c{n}@example.com", attachment: "data" + n);
 			string[] fields = { "From: ", "To: ", "Cc: ", "Subject: ", "\nBody ", "data", "Date: " };
-			string shared = Mail(1, true);
-			string other = Mail(2, false);
+			string shared = Mail(1);
+			string other = Mail(2);
 			int field = System.Array.IndexOf(Criteria, criterion);
 			// the second mail takes the first one's value of this criterion only
 			string line1 = shared.Split('\n').First(l => ("\n" + l).Contains(fields[field]) && !l.StartsWith("Content"));
 			string line2 = other.Split('\n').First(l => ("\n" + l).Contains(fields[field]) && !l.StartsWith("Content"));
-			Mbox.Write(app.Data + "/Inbox.mbox", shared, other.Replace(line2, line1), Mail(3, false));
+			Mbox.Write(app.Data + "/Inbox.mbox", shared, other.Replace(line2, line1), Mail(3));
 			string uncheck = string.Concat(Criteria.Where(c => c != criterion).Select(c => $"click {c}\n"));
 			app.Run(JobTests.Scan("{data}/Inbox.mbox") + JobTests.Export("click MainDCheck\n" + uncheck) + "show Tab4Table\n");
 			Assert.Equal(new[] { "1 rows", app.Data + "/Inbox.mbox | * | 1 | Complete" }, App.Counted(app.Shown("Tab4Table")));

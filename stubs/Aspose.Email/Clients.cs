@@ -71,7 +71,8 @@ namespace Aspose.Email.Clients.Imap
 		}
 
 		public string Delimiter => CurrentConnection.PersonalNamespaces.FirstOrDefault()?.DirectorySeparator.ToString() ?? "/";
-		public string CurrentFolder => client.IsConnected ? client.Inbox?.FullName ?? "" : "";
+		/// <summary>The folder selected through this client: none, as the program selects no folder.</summary>
+		public string CurrentFolder { get; private set; }
 
 		public bool ExistFolder(string name)
 		{

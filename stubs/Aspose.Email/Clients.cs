@@ -109,7 +109,6 @@ namespace Aspose.Email.Clients.Exchange
 {
 	public class ExchangeMailboxInfo
 	{
-		public string MailboxUri { get; internal set; }
 		public string InboxUri { get; internal set; }
 	}
 }
@@ -168,7 +167,7 @@ namespace Aspose.Email.Clients.Exchange.WebService
 			{
 				XDocument answer = Send("<m:GetFolder><m:FolderShape><t:BaseShape>IdOnly</t:BaseShape></m:FolderShape><m:FolderIds><t:DistinguishedFolderId Id=\"inbox\"><t:Mailbox><t:EmailAddress>" +
 					SecurityElement(address) + "</t:EmailAddress></t:Mailbox></t:DistinguishedFolderId></m:FolderIds></m:GetFolder>");
-				return new ExchangeMailboxInfo { MailboxUri = url, InboxUri = (string)answer.Descendants(XName.Get("FolderId", Types)).FirstOrDefault()?.Attribute("Id") };
+				return new ExchangeMailboxInfo { InboxUri = (string)answer.Descendants(XName.Get("FolderId", Types)).FirstOrDefault()?.Attribute("Id") };
 			}
 
 			static string SecurityElement(string text) => System.Security.SecurityElement.Escape(text);

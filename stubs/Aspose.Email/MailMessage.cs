@@ -33,8 +33,6 @@ namespace Aspose.Email
 
 	public class LinkedResource
 	{
-		public string ContentId { get; }
-		internal LinkedResource(MimeEntity part) { ContentId = part.ContentId; }
 	}
 
 	public class LinkedResourceCollection : List<LinkedResource>
@@ -43,7 +41,7 @@ namespace Aspose.Email
 		internal LinkedResourceCollection(MimeEntity entity)
 		{
 			if (entity is MultipartRelated related)
-				AddRange(related.Where(p => p != related.Root).Select(p => new LinkedResource(p)));
+				AddRange(related.Where(p => p != related.Root).Select(p => new LinkedResource()));
 		}
 	}
 

@@ -46,14 +46,12 @@ namespace AppKit
 	{
 		static readonly string[] SystemNames = { NSImageName.Caution, NSImageName.Info, NSImageName.StatusAvailable };
 
-		public string Name { get; }
-		NSImage(string name) { Name = name; }
 
 		/// <summary>System names always give an image; other names come from the program's Resources folder.</summary>
 		public static NSImage ImageNamed(string name)
 		{
 			if (SystemNames.Contains(name) || File.Exists(Path.Combine(AppContext.BaseDirectory, "Resources", name)))
-				return new NSImage(name);
+				return new NSImage();
 			return null;
 		}
 	}

@@ -237,9 +237,7 @@ namespace AppKit
 		/// <summary>Loads the view (ViewDidLoad, with no window yet), puts it in its window, then the appear calls.</summary>
 		internal static void Present(NSViewController controller, NSWindow window)
 		{
-			NSView view = controller.View;
-			window.ContentViewController = controller;
-			view.Window = window;
+			controller.View.Window = window;
 			controller.ViewWillAppear();
 			controller.ViewDidAppear();
 		}

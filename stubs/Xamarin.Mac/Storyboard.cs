@@ -17,7 +17,6 @@ namespace AppKit
 		readonly Dictionary<NSWindowButton, NSButton> buttons = new Dictionary<NSWindowButton, NSButton>();
 
 		public string Title { get; set; } = "";
-		public NSViewController ContentViewController { get; internal set; }
 		internal NSAppearance Appearance { get; } = new NSAppearance("NSAppearanceNameAqua");
 
 		public NSButton StandardWindowButton(NSWindowButton kind)

@@ -56,7 +56,7 @@ namespace iText.Kernel.Pdf
 		/// <summary>Pages are numbered from 1.</summary>
 		public PdfPage GetPage(int pageNumber) => new PdfPage(document.Pages[pageNumber - 1]);
 
-		public iText.Kernel.Geom.Rectangle GetDefaultPageSize() => new iText.Kernel.Geom.Rectangle(595, 842);
+		public iText.Kernel.Geom.Rectangle GetDefaultPageSize() => new iText.Kernel.Geom.Rectangle();
 
 		public void Close()
 		{
@@ -70,9 +70,6 @@ namespace iText.Kernel.Geom
 {
 	public class Rectangle
 	{
-		public float Width { get; }
-		public float Height { get; }
-		public Rectangle(float width, float height) { Width = width; Height = height; }
 	}
 }
 

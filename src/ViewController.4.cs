@@ -261,12 +261,6 @@ namespace MacMBoxExport
 
                                 iExportedMailCount = 0;
                                 iTotalMailCount = 0;
-
-                                // The message count runs on its own thread and is not awaited.
-                                // iTotalMailCount is usually still 0 when it is read just below,
-                                // so the stored total and the progress step can both be 0 for this
-                                // file.
-                                new Thread(new ThreadStart(GetTotalMailsCount)).Start();
                             }
                             catch (Exception ex)
                             {
@@ -282,6 +276,8 @@ namespace MacMBoxExport
                                 TotMailCountList.Insert(iFileCount, iTotalMailCount);
                                 ExportedStatusList.Insert(iFileCount, "InProgress");
                                 TotExportedCountList.Insert(iFileCount, 0);
+                                // The count goes into this file's entry, so it runs once the entry exists.
+                                GetTotalMailsCount();
                                 iFileCountForDispaly++;
 
                                 if (iTotalMailCount <= 0)
@@ -659,7 +655,6 @@ namespace MacMBoxExport
 
                                 iExportedMailCount = 0;
                                 iTotalMailCount = 0;
-                                new Thread(new ThreadStart(GetTotalMailsCount)).Start();
 
                             }
                             catch (Exception ex)
@@ -674,6 +669,8 @@ namespace MacMBoxExport
                                 TotMailCountList.Insert(iFileCount, iTotalMailCount);
                                 ExportedStatusList.Insert(iFileCount, "InProgress");
                                 TotExportedCountList.Insert(iFileCount, 0);
+                                // The count goes into this file's entry, so it runs once the entry exists.
+                                GetTotalMailsCount();
                                 iFileCountForDispaly++;
 
                                 if (iTotalMailCount <= 0)
@@ -1120,8 +1117,8 @@ namespace MacMBoxExport
                         iFileCount++;
 
                         Log.WriteLog("Path : " + strInput);
-                        // iTotalMailCount is still 0 when the background count has not finished,
-                        // so only the duplicate count is logged in that case.
+                        // iTotalMailCount is 0 when the count failed, so only the duplicate count
+                        // is logged in that case.
                         if (iTotalMailCount == 0)
                         {
                             Log.WriteLog("Total Duplicate Messages Found : " + iExportedMailCount.ToString());

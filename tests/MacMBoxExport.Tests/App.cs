@@ -54,11 +54,6 @@ namespace MacMBoxExport.Tests
 			return shown.ToArray();
 		}
 
-		/// <summary>Tab4 rows with the total masked: the program counts it on a thread it does not
-		/// wait for, so it shows the count or "..." by turns.</summary>
-		public static string[] Counted(string[] rows) =>
-			rows.Select(r => r.Split(" | ")).Select(c => c.Length == 4 ? string.Join(" | ", c[0], "*", c[2], c[3]) : c[0]).ToArray();
-
 		public string Log(string name) => File.Exists(Path.Combine(LogFolder, name)) ? File.ReadAllText(Path.Combine(LogFolder, name)) : "";
 
 		/// <summary>The one export folder, dest/TalsaTix_time.</summary>

@@ -131,7 +131,7 @@ namespace MacMBoxExport.Tests
 			app.Run(Scan("{data}/Inbox.mbox") + Export("click DupHelp\n\nclick MainDCheck\nclick BodyCheck\nshow FromCheck\n") + "show Tab4Table\n");
 			Assert.Contains("alert Informational: Help | Search Duplicates within the folder(s)", app.Output);
 			Assert.Contains("state=On enabled=True", app.Shown("FromCheck")[0]);
-			Assert.Equal(new[] { "1 rows", app.Data + "/Inbox.mbox | * | 1 | Complete" }, App.Counted(app.Shown("Tab4Table")));
+			Assert.Equal(new[] { "1 rows", app.Data + "/Inbox.mbox | 2 | 1 | Complete" }, app.Shown("Tab4Table"));
 			Assert.Equal(1, Mbox.Count(Path.Combine(app.Exported, "data", "Inbox", "Inbox.mbox")));
 		}
 
@@ -148,14 +148,14 @@ namespace MacMBoxExport.Tests
 			Assert.Equal(2, Mbox.Count(Path.Combine(app.Exported, "data", "Inbox", "Inbox.mbox")));
 			Assert.Contains("\n>From the team\n", inbox);
 			Assert.Equal(2, Mbox.Count(Path.Combine(app.Exported, "Mail", "Work", "Work", "Work.mbox")));
-			Assert.Equal(new[] { "2 rows", app.Data + "/Inbox.mbox | * | 1 | Complete", app.Data + "/Mail/Work/Work.mbox | * | 0 | Complete" }, App.Counted(app.Shown("Tab4Table")));
+			Assert.Equal(new[] { "2 rows", app.Data + "/Inbox.mbox | 3 | 1 | Complete", app.Data + "/Mail/Work/Work.mbox | 2 | 0 | Complete" }, app.Shown("Tab4Table"));
 			Assert.StartsWith("\"2\"", app.Shown("Tab4FileCount")[0]);
 			Assert.StartsWith("100 ", app.Shown("Tab4ProgressBar")[0]);
 			Assert.Contains("close-hidden=False", app.Shown("window")[0]);
 			Assert.Contains($"alert Informational: Conversion Complete | MBOX Duplicate Removal Process completed successfully. Please check destination folder {app.Exported} |", app.Output);
 			Assert.Contains("alert Informational: Trial version | This will check first 25 mails for duplication in trial edition.", app.Output);
 			string log = app.Log("SavingLog.txt");
-			Assert.Contains("Path : " + app.Data + "/Inbox.mbox\nTotal Duplicate Messages Found : 1", log);
+			Assert.Contains("Path : " + app.Data + "/Inbox.mbox\nTotal Duplicate Messages Found : 1/3\n", log);
 			Assert.Contains("Destination Path : " + app.Exported, log);
 			Assert.Contains("Duplicate Removal Process completed successfully", log);
 		}
@@ -171,7 +171,7 @@ namespace MacMBoxExport.Tests
 			string root = Path.Combine(app.Exported, "data", "gmail.mbox");
 			Assert.Equal(new[] { "Home/Hello_1-1-2024.msg", "Home/Hello_1-1-2024_1.msg", "Work/Projects/Hello_1-1-2024.msg" },
 				Directory.GetFiles(root, "*.msg", SearchOption.AllDirectories).Select(f => Path.GetRelativePath(root, f)).OrderBy(f => f, StringComparer.Ordinal));
-			Assert.Equal(new[] { "1 rows", app.Data + "/gmail.mbox | * | 3 | Complete" }, App.Counted(app.Shown("Tab4Table")));
+			Assert.Equal(new[] { "1 rows", app.Data + "/gmail.mbox | 3 | 3 | Complete" }, app.Shown("Tab4Table"));
 		}
 
 		[Fact]

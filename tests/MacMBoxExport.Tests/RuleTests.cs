@@ -67,7 +67,7 @@ namespace MacMBoxExport.Tests
 			Mbox.Write(app.Data + "/Inbox.mbox", shared, other.Replace(line2, line1), Mail(3));
 			string uncheck = string.Concat(Criteria.Where(c => c != criterion).Select(c => $"click {c}\n"));
 			app.Run(JobTests.Scan("{data}/Inbox.mbox") + JobTests.Export("click MainDCheck\n" + uncheck) + "show Tab4Table\n");
-			Assert.Equal(new[] { "1 rows", app.Data + "/Inbox.mbox | * | 1 | Complete" }, App.Counted(app.Shown("Tab4Table")));
+			Assert.Equal(new[] { "1 rows", app.Data + "/Inbox.mbox | 3 | 1 | Complete" }, app.Shown("Tab4Table"));
 			Assert.Equal(2, Mbox.Count(Path.Combine(app.Exported, "data", "Inbox", "Inbox.mbox")));
 		}
 
@@ -79,7 +79,7 @@ namespace MacMBoxExport.Tests
 			Mbox.Write(app.Data + "/b.mbox", JobTests.A, Mbox.Mail(subject: "Other"));
 			app.Run(JobTests.Scan("{data}/a.mbox;{data}/b.mbox") + JobTests.Export("click Check2\nshow Check1\n") + "show Tab4Table\n");
 			Assert.Contains("state=Off", app.Shown("Check1")[0]);
-			Assert.Equal(new[] { "2 rows", app.Data + "/a.mbox | * | 0 | Complete", app.Data + "/b.mbox | * | 1 | Complete" }, App.Counted(app.Shown("Tab4Table")));
+			Assert.Equal(new[] { "2 rows", app.Data + "/a.mbox | 1 | 0 | Complete", app.Data + "/b.mbox | 2 | 1 | Complete" }, app.Shown("Tab4Table"));
 			Assert.Equal(1, Mbox.Count(Path.Combine(app.Exported, "data", "b", "b.mbox")));
 		}
 

@@ -1117,7 +1117,7 @@ namespace MacMBoxExport
                         iFileCount++;
 
                         Log.WriteLog("Path : " + strInput);
-                        // iTotalMailCount is 0 when the count failed, so only the duplicate count
+                        // iTotalMailCount is 0 when the count failed or found no mail, so only the duplicate count
                         // is logged in that case.
                         if (iTotalMailCount == 0)
                         {

@@ -537,8 +537,8 @@ namespace MacMBoxExport
                                     n++;
                                 }
 
-                                // The progress step per message is only recomputed once the
-                                // background count has set a non-zero total.
+                                // The progress step per message is only recomputed when the
+                                // count has found a non-zero total.
                                 if (iTotalMailCount != 0)
                                 {
                                     IntermediateProgressValue = ProgressValue / iTotalMailCount;

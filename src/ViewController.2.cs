@@ -33,27 +33,26 @@ namespace MacMBoxExport
                 // no "=" leaves this branch unchanged.
                 if (strFolderPath.IndexOf("=?UTF-8?Q?", 0, StringComparison.OrdinalIgnoreCase) >= 0 || strFolderPath.IndexOf("UTF-8", 0, StringComparison.OrdinalIgnoreCase) >= 0)
                 {
+                    bool bQWord = strFolderPath.IndexOf("=?UTF-8?Q?", 0, StringComparison.OrdinalIgnoreCase) >= 0;
                     try
                     {
-                        // This test ignores case, but the searches in the loop below are
-                        // case-sensitive. A lower-case "=?utf-8?b?" therefore skips decoding and
-                        // goes straight to the replacements below.
+                        // This test and the searches in the loop below ignore case, so a
+                        // lower-case "=?utf-8?b?" is decoded too.
                         if (strFolderPath.IndexOf("=?UTF-8?B?", 0, StringComparison.OrdinalIgnoreCase) >= 0)
                         {
                             string decodedText = "";
                             int index = 0;
-                            // Each pass consumes one encoded word from the front of the value, and
-                            // the search here is case-sensitive.
-                            while (strFolderPath.IndexOf("=?UTF-8?B?", 0) != -1)
+                            // Each pass consumes one encoded word from the front of the value.
+                            while (strFolderPath.IndexOf("=?UTF-8?B?", 0, StringComparison.OrdinalIgnoreCase) != -1)
                             {
-                                index = strFolderPath.IndexOf("=?UTF-8?B?", 0);
+                                index = strFolderPath.IndexOf("=?UTF-8?B?", 0, StringComparison.OrdinalIgnoreCase);
                                 if (index != -1)
                                 {
                                     int endIndex = strFolderPath.IndexOf("?=", index);
                                     if (endIndex == -1)
                                     {
-                                        // With no closing "?=" the loop stops, and whatever was
-                                        // already trimmed stays in the value.
+                                        // With no closing "?=" the loop stops, and the rest of the
+                                        // value follows the text decoded so far.
                                         break;
                                     }
                                     // Ten is the length of "=?UTF-8?B?", so the payload runs from
@@ -63,36 +62,35 @@ namespace MacMBoxExport
                                     // out as -1 and Substring throws into the inner catch.
                                     string s = strFolderPath.Substring(index + 10, endIndex - (index + 10));
                                     // Text that is not valid Base64 throws FormatException. The
-                                    // inner catch then abandons this pass with the value already
-                                    // trimmed to start at the current word, and the
+                                    // inner catch then abandons the decoding with the value
+                                    // already trimmed to start past the previous word, and the
                                     // quoted-printable replacements below run on that.
                                     byte[] buffer = Convert.FromBase64String(s);
                                     s = Encoding.UTF8.GetString(buffer);
-                                    // Adjacent decoded words are joined with nothing between them;
-                                    // the empty check gives the same result as plain
-                                    // concatenation.
+                                    // The plain text in front of the word is kept, then the
+                                    // decoded word. Only blanks between two encoded words are
+                                    // dropped.
                                     if (decodedText == "")
                                     {
-                                        decodedText = s;
+                                        decodedText = strFolderPath.Substring(0, index) + s;
                                     }
                                     else
                                     {
-                                        decodedText = decodedText + s;
+                                        decodedText = decodedText + (strFolderPath.Substring(0, index).Trim() == "" ? "" : strFolderPath.Substring(0, index)) + s;
                                     }
-                                    // Keeping the value from "?=" onward moves past this word, so
-                                    // the next search finds the following one. The leftover "?="
-                                    // cannot match the prefix, so every pass shortens the front
-                                    // and the loop ends.
-                                    strFolderPath = strFolderPath.Substring(endIndex);
+                                    // Keeping the value past "?=" moves past this word, so the
+                                    // next search finds the following one. Every pass shortens
+                                    // the front and the loop ends.
+                                    strFolderPath = strFolderPath.Substring(endIndex + 2);
                                 }
                             }
-                            // Once any encoded word has decoded, the whole value becomes the
-                            // joined decoded text. Plain text before, between or after the encoded
-                            // words is dropped. If the first word had no "?=", nothing was trimmed
-                            // and the value stays as it came in.
+                            // Once any encoded word has decoded, the value becomes the decoded
+                            // text followed by whatever comes after the last word. If the first
+                            // word had no "?=", nothing was trimmed and the value stays as it
+                            // came in.
                             if (decodedText.Length > 0)
                             {
-                                strFolderPath = decodedText;
+                                strFolderPath = decodedText + strFolderPath;
                             }
                         }
                     }
@@ -333,29 +331,29 @@ namespace MacMBoxExport
                         strFolderPath = strFolderPath.Replace("=C5=BE", "ž");
                         strFolderPath = strFolderPath.Replace("=C5=BF", "ſ");
                         strFolderPath = strFolderPath.Replace("=E2=80=93", "–");
-                        // This removes the marker only in upper case. Its leading "=" goes at the
-                        // final step, and the "?" signs of a lower-case marker go at the next one.
-                        strFolderPath = strFolderPath.Replace("?UTF-8?Q?", "");
-                        // Removes every "?", including the "?=" closing each encoded word and any
-                        // literal question mark in the name.
-                        strFolderPath = strFolderPath.Replace("?", "");
-                        // Turns every underscore into a space, including underscores that were
-                        // literal in the name or came from decoded Base64 text.
-                        strFolderPath = strFolderPath.Replace("_", " ");
+                        // This removes the marker in any case. Its leading "=" goes at the final
+                        // step.
+                        strFolderPath = strFolderPath.Replace("?UTF-8?Q?", "", StringComparison.OrdinalIgnoreCase);
+                        // Removes the "?=" closing each encoded word. A literal question mark in the
+                        // name stays.
+                        strFolderPath = strFolderPath.Replace("?=", "");
+                        // An underscore stands for a space only in a quoted-printable word, so it is
+                        // turned into one only when the name held such a word.
+                        if (bQWord)
+                            strFolderPath = strFolderPath.Replace("_", " ");
                         // This has to stay last, because every lookup above needs its "=" signs.
                         // Any escape not in the table loses its "=" signs here and leaves its bare
                         // hex digits in the name.
                         strFolderPath = strFolderPath.Replace("=", "");
                     }
                 }
-                else if (strFolderPath.IndexOf("&", 0) > 0)
+                else if (strFolderPath.IndexOf("&", 0) >= 0)
                 {
-                    // Reached only when the name has no "UTF-8" text and has an "&" after its
-                    // first character; a name starting with "&" is left as is. Each entry is a
+                    // Reached only when the name has no "UTF-8" text and has an "&". Each entry is a
                     // literal escape holding one UTF-16 unit, so a run encoding several characters
                     // matches none and is kept unchanged. Replace is ordinal and case-sensitive,
                     // so the payload letters must match exactly.
-                    strFolderPath = strFolderPath.Replace("&ANA-", "?");
+                    strFolderPath = strFolderPath.Replace("&ANA-", "Ð");
                     strFolderPath = strFolderPath.Replace("&ANE-", "Ñ");
                     strFolderPath = strFolderPath.Replace("&ANI-", "Ò");
                     strFolderPath = strFolderPath.Replace("&ANM-", "Ó");
@@ -367,14 +365,14 @@ namespace MacMBoxExport
                     strFolderPath = strFolderPath.Replace("&ANo-", "Ú");
                     strFolderPath = strFolderPath.Replace("&ANs-", "Û");
                     strFolderPath = strFolderPath.Replace("&ANw-", "Ü");
-                    strFolderPath = strFolderPath.Replace("&AN8-", "");
+                    strFolderPath = strFolderPath.Replace("&AN8-", "ß");
                     strFolderPath = strFolderPath.Replace("&AOA-", "à");
                     strFolderPath = strFolderPath.Replace("&AOE-", "á");
                     strFolderPath = strFolderPath.Replace("&AOI-", "â");
                     strFolderPath = strFolderPath.Replace("&AOM-", "ã");
                     strFolderPath = strFolderPath.Replace("&AOQ-", "ä");
                     strFolderPath = strFolderPath.Replace("&AOU-", "å");
-                    strFolderPath = strFolderPath.Replace("&AOY-", "");
+                    strFolderPath = strFolderPath.Replace("&AOY-", "æ");
                     strFolderPath = strFolderPath.Replace("&AOc-", "ç");
                     strFolderPath = strFolderPath.Replace("&AOg-", "è");
                     strFolderPath = strFolderPath.Replace("&AMk-", "É");
@@ -385,50 +383,50 @@ namespace MacMBoxExport
                     strFolderPath = strFolderPath.Replace("&AO0-", "í");
                     strFolderPath = strFolderPath.Replace("&AO4-", "î");
                     strFolderPath = strFolderPath.Replace("&AO8-", "ï");
-                    strFolderPath = strFolderPath.Replace("&APA-", "?");
+                    strFolderPath = strFolderPath.Replace("&APA-", "ð");
                     strFolderPath = strFolderPath.Replace("&APE-", "ñ");
                     strFolderPath = strFolderPath.Replace("&API-", "ò");
                     strFolderPath = strFolderPath.Replace("&APM-", "ó");
                     strFolderPath = strFolderPath.Replace("&APQ-", "ô");
                     strFolderPath = strFolderPath.Replace("&APU-", "õ");
                     strFolderPath = strFolderPath.Replace("&APY-", "ö");
-                    strFolderPath = strFolderPath.Replace("&APc-", "");
+                    strFolderPath = strFolderPath.Replace("&APc-", "÷");
                     strFolderPath = strFolderPath.Replace("&APg-", "ø");
                     strFolderPath = strFolderPath.Replace("&APk-", "ù");
                     strFolderPath = strFolderPath.Replace("&APo-", "ú");
                     strFolderPath = strFolderPath.Replace("&APs-", "û");
                     strFolderPath = strFolderPath.Replace("&APw-", "ü");
                     strFolderPath = strFolderPath.Replace("&AP8-", "ÿ");
-                    strFolderPath = strFolderPath.Replace("&AKE-", "");
-                    strFolderPath = strFolderPath.Replace("&AKI-", "");
-                    strFolderPath = strFolderPath.Replace("&AKM-", "");
-                    strFolderPath = strFolderPath.Replace("&AKU-", "");
-                    strFolderPath = strFolderPath.Replace("&AKc-", "");
-                    strFolderPath = strFolderPath.Replace("&AKg-", "");
-                    strFolderPath = strFolderPath.Replace("&AKk-", "");
+                    strFolderPath = strFolderPath.Replace("&AKE-", "¡");
+                    strFolderPath = strFolderPath.Replace("&AKI-", "¢");
+                    strFolderPath = strFolderPath.Replace("&AKM-", "£");
+                    strFolderPath = strFolderPath.Replace("&AKU-", "¥");
+                    strFolderPath = strFolderPath.Replace("&AKc-", "§");
+                    strFolderPath = strFolderPath.Replace("&AKg-", "¨");
+                    strFolderPath = strFolderPath.Replace("&AKk-", "©");
                     strFolderPath = strFolderPath.Replace("&AKo-", "ª");
-                    strFolderPath = strFolderPath.Replace("&AKs-", "");
-                    strFolderPath = strFolderPath.Replace("&AKw-", "");
+                    strFolderPath = strFolderPath.Replace("&AKs-", "«");
+                    strFolderPath = strFolderPath.Replace("&AKw-", "¬");
                     strFolderPath = strFolderPath.Replace("&AK0-", "-");
-                    strFolderPath = strFolderPath.Replace("&AK4-", "");
-                    strFolderPath = strFolderPath.Replace("&AK8-", "");
-                    strFolderPath = strFolderPath.Replace("&ALA-", "");
-                    strFolderPath = strFolderPath.Replace("&ALE-", "");
-                    strFolderPath = strFolderPath.Replace("&ALQ-", "");
-                    strFolderPath = strFolderPath.Replace("&ALU-", "");
-                    strFolderPath = strFolderPath.Replace("&ALY-", "");
-                    strFolderPath = strFolderPath.Replace("&ALc-", "");
-                    strFolderPath = strFolderPath.Replace("&ALg-", "");
+                    strFolderPath = strFolderPath.Replace("&AK4-", "®");
+                    strFolderPath = strFolderPath.Replace("&AK8-", "¯");
+                    strFolderPath = strFolderPath.Replace("&ALA-", "°");
+                    strFolderPath = strFolderPath.Replace("&ALE-", "±");
+                    strFolderPath = strFolderPath.Replace("&ALQ-", "´");
+                    strFolderPath = strFolderPath.Replace("&ALU-", "µ");
+                    strFolderPath = strFolderPath.Replace("&ALY-", "¶");
+                    strFolderPath = strFolderPath.Replace("&ALc-", "·");
+                    strFolderPath = strFolderPath.Replace("&ALg-", "¸");
                     strFolderPath = strFolderPath.Replace("&ALo-", "º");
-                    strFolderPath = strFolderPath.Replace("&ALs-", "");
-                    strFolderPath = strFolderPath.Replace("&AL0-", "");
-                    strFolderPath = strFolderPath.Replace("&AL8-", "");
+                    strFolderPath = strFolderPath.Replace("&ALs-", "»");
+                    strFolderPath = strFolderPath.Replace("&AL0-", "½");
+                    strFolderPath = strFolderPath.Replace("&AL8-", "¿");
                     strFolderPath = strFolderPath.Replace("&AFs-", "[");
                     strFolderPath = strFolderPath.Replace("&AFw-", @"\");
                     strFolderPath = strFolderPath.Replace("&AF0-", "]");
                     strFolderPath = strFolderPath.Replace("&AF4-", "^");
                     strFolderPath = strFolderPath.Replace("&AF8-", "_");
-                    strFolderPath = strFolderPath.Replace("&AGA-", " `");
+                    strFolderPath = strFolderPath.Replace("&AGA-", "`");
                     strFolderPath = strFolderPath.Replace("&ACE-", "!");
                     strFolderPath = strFolderPath.Replace("&ACI-", "\"");
                     strFolderPath = strFolderPath.Replace("&ACM-", "#");
@@ -446,7 +444,7 @@ namespace MacMBoxExport
                     strFolderPath = strFolderPath.Replace("&AHs-", "{");
                     strFolderPath = strFolderPath.Replace("&AHw-", "|");
                     strFolderPath = strFolderPath.Replace("&AH0-", "}");
-                    strFolderPath = strFolderPath.Replace("&AH4-", "");
+                    strFolderPath = strFolderPath.Replace("&AH4-", "~");
                     strFolderPath = strFolderPath.Replace("&AX4-", "ž");
                     strFolderPath = strFolderPath.Replace("&AQ0-", "č");
                     strFolderPath = strFolderPath.Replace("&AME-", "Á");
@@ -468,7 +466,7 @@ namespace MacMBoxExport
                     strFolderPath = strFolderPath.Replace("&AW4-", "Ů");
                     strFolderPath = strFolderPath.Replace("&AW8-", "ů");
                     strFolderPath = strFolderPath.Replace("&AN0-", "Ý");
-                    strFolderPath = strFolderPath.Replace("&AP0-", "Ž");
+                    strFolderPath = strFolderPath.Replace("&AP0-", "ý");
                     strFolderPath = strFolderPath.Replace("&AX4-", "ž");
                 }
             }

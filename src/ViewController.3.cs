@@ -86,9 +86,9 @@ namespace MacMBoxExport
                     {
                         int index = -1;
                         if (item != null)
-                            index = item.LastIndexOf(subDir[j]);
-                        // The node path is item cut after the last occurrence of the component,
-                        // e.g. "/Users/x/Mail/Work/Old".
+                            index = item.IndexOf(subDir[j], (newStr + "/" + string.Join("/", subDir, 0, j)).Length, StringComparison.Ordinal);
+                        // The node path is item cut after this component, found past newStr and
+                        // the components before it, e.g. "/Users/x/Mail/Work/Old".
                         string pathStr = item.Substring(0, index + subDir[j].Length);
                         i = new Node(subDir[j], newStr, strRootG, (long)Node.Date.No, (long)Node.Date.No, 3, 0, pathStr, 1);
                         if (i == null)
@@ -124,8 +124,10 @@ namespace MacMBoxExport
                         if (name == LName)
                             break;
                         int index = -1;
+                        // Searched past the previous node's path, so a later component that
+                        // starts with this name is not taken for it.
                         if (item != null)
-                            index = item.LastIndexOf(name);
+                            index = item.IndexOf(name, i2 == tempObj ? newStr.Length : i2.strLabelPath.Length, StringComparison.Ordinal);
                         string pathStr = item.Substring(0, index + name.Length);
                         i = new Node(name, newStr, strRootG, (long)Node.Date.No, (long)Node.Date.No, 3, 0, pathStr, 1);
                         if (i == null)
@@ -185,7 +187,7 @@ namespace MacMBoxExport
                 }
 
                 // The file node goes under i, the last folder created or matched, and item is
-                // recorded before the node is attached.
+                // recorded once the node is attached.
                 FileInfo fi = new FileInfo(item);
                 int indexFile = -1;
                 indexFile = item.LastIndexOf(fi.Name);
@@ -203,10 +205,10 @@ namespace MacMBoxExport
                     Log.WriteErrorLog(" Memory allocation error in VC.CTFSD.003");
                     return 1;
                 }
-                inputOSTFilesList.Add(item);
                 i1.State = Node.Checked;
                 i1.Parent = i;
                 i.NodeList.Add(i1);
+                inputOSTFilesList.Add(item);
                 return 0;
             }
             catch (Exception ex)

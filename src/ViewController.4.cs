@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
+using System.Text.RegularExpressions;
 
 using Aspose.Email.Storage.Mbox;
 using Aspose.Email;
@@ -813,14 +814,15 @@ namespace MacMBoxExport
                                                     // the labels are split. The literal "Important," is
                                                     // removed, both ",Unread" and "Unread," forms are
                                                     // removed, and "Archived," is removed. A label such
-                                                    // as "Important" with no trailing comma stays.
+                                                    // as "Important" with no trailing comma stays, and so
+                                                    // does one that only ends in these words.
                                                     lableStr = lableStr.Replace("X-Gmail-Labels:", "");
-                                                    lableStr = lableStr.Replace("Important,", "");
+                                                    lableStr = Regex.Replace(lableStr, "(?<![^,])Important,", "");
                                                     int unReadPos = lableStr.IndexOf(",Unread", 0);
-                                                    lableStr = lableStr.Replace(",Unread", "");
+                                                    lableStr = Regex.Replace(lableStr, ",Unread(?![^,])", "");
                                                     int unReadPos1 = lableStr.IndexOf("Unread,", 0);
-                                                    lableStr = lableStr.Replace("Unread,", "");
-                                                    lableStr = lableStr.Replace("Archived,", "");
+                                                    lableStr = Regex.Replace(lableStr, "(?<![^,])Unread,", "");
+                                                    lableStr = Regex.Replace(lableStr, "(?<![^,])Archived,", "");
 
                                                     lableStr = lableStr.Trim();
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.IO;
 using Encoding = System.Text.Encoding;
 using AppKit;
@@ -204,13 +205,10 @@ namespace MacMBoxExport
                                 if (lastIndex3 != -1)
                                 {
                                     truncatedPath = subPath.Substring(0, lastIndex3);        //Trim the actual file name
-                                    // LastIndexOf takes the last occurrence of the root label. For
-                                    // example, root "Mail" and subPath
-                                    // "/data/Mail/Old/Mail/x.mbox" give "Mail", not
-                                    // "Mail/Old/Mail". If the label is absent, Substring throws
-                                    // and the per-file handler skips the file after its folder
-                                    // nodes were added.
-                                    secondLastIndex = truncatedPath.LastIndexOf(dirLable, StringComparison.CurrentCulture);
+                                    // The root label starts just past the last slash of the
+                                    // scanned folder. For example, root "/data/Mail" and subPath
+                                    // "/data/Mail/Old/Mail/x.mbox" give "Mail/Old/Mail".
+                                    secondLastIndex = lastIndex2 + 1;
                                     truncatedPath = truncatedPath.Substring(secondLastIndex);   // TrimMed file path to Root label
                                 }
 
@@ -237,6 +235,7 @@ namespace MacMBoxExport
                                 thirdParentNode26.State = 2;
                                 thirdParentNode26.Parent = tempParentNode2;
                                 tempParentNode2.NodeList.Add(thirdParentNode26);
+                                parentID++;
 
                                 this.BeginInvokeOnMainThread(() =>
                                 {
@@ -247,10 +246,11 @@ namespace MacMBoxExport
                                 // mailbox file only. The same label in another file gets its own
                                 // node there.
                                 defaultFolderDuplicateCheck.Clear();
-                                FileStream fs;
-                                fs = new FileStream(subPath, FileMode.Open, FileAccess.Read);
+                                // The stream and reader are released when the per-file try ends,
+                                // however it ends.
+                                using FileStream fs = new FileStream(subPath, FileMode.Open, FileAccess.Read);
                                 MboxLoadOptions options = new MboxLoadOptions();
-                                MboxrdStorageReader reader = new MboxrdStorageReader(fs, options);
+                                using MboxrdStorageReader reader = new MboxrdStorageReader(fs, options);
                                 // A failure on this first read is caught by the per-file handler.
                                 // The file node then stays in the tree without label nodes.
                                 MailMessage DupeMessage = reader.ReadNextMessage();
@@ -291,11 +291,12 @@ namespace MacMBoxExport
                                                     // comma positions. For example,
                                                     // "Archived,Important,Work/Projects,Unread" becomes
                                                     // "Work/Projects", while a trailing "Important" or a
-                                                    // leading "Unread" stays as a label.
+                                                    // leading "Unread" stays as a label. Only whole labels
+                                                    // match, so "NotImportant,Home" stays as it is.
                                                     defaultFolderList = defaultFolderList.Replace("X-Gmail-Labels:", "");
-                                                    defaultFolderList = defaultFolderList.Replace("Important,", "");
-                                                    defaultFolderList = defaultFolderList.Replace(",Unread", "");
-                                                    defaultFolderList = defaultFolderList.Replace("Archived,", "");
+                                                    defaultFolderList = Regex.Replace(defaultFolderList, "(?<![^,])Important,", "");
+                                                    defaultFolderList = Regex.Replace(defaultFolderList, ",Unread(?![^,])", "");
+                                                    defaultFolderList = Regex.Replace(defaultFolderList, "(?<![^,])Archived,", "");
                                                     defaultFolderList = defaultFolderList.Trim();
                                                     CheckEncodedFolder(ref defaultFolderList);
 
@@ -411,15 +412,15 @@ namespace MacMBoxExport
                                         }
                                         else
                                         {
-                                            // Any message without labels clears GFlag on the file
-                                            // node, even if other messages in the file carried
-                                            // them.
-                                            thirdParentNode26.GFlag = 0;
                                             // Only the first message decides whether the file is
-                                            // read further. A later message without labels is
-                                            // passed over and reading goes on.
+                                            // read further and whether its node keeps GFlag. A
+                                            // later message without labels is passed over and
+                                            // reading goes on.
                                             if (C == 0) // If file doesn't have gmail labels then break. (In some cases files have gmail lables in second message)
+                                            {
+                                                thirdParentNode26.GFlag = 0;
                                                 break;
+                                            }
                                         }
                                         this.BeginInvokeOnMainThread(() =>
                                         {
@@ -430,13 +431,13 @@ namespace MacMBoxExport
                                         {
                                             // If the next read throws, the handler logs it and
                                             // reads once more. A second throw reaches the
-                                            // message-level handler, which runs the loop again on
-                                            // the current message.
+                                            // message-level handler, which stops reading this
+                                            // file.
                                             DupeMessage = reader.ReadNextMessage();
                                         }
                                         catch (Exception ex) { string exMessage = string.Format("{0} exception caught", ex); Log.WriteErrorLog(" " + exMessage + " in VC.FDFT2.010"); DupeMessage = reader.ReadNextMessage(); continue; }
                                     }
-                                    catch (Exception ex) { string exMessage = string.Format("{0} exception caught", ex); Log.WriteErrorLog(" " + exMessage + " in VC.FDFT2.011"); continue; }
+                                    catch (Exception ex) { string exMessage = string.Format("{0} exception caught", ex); Log.WriteErrorLog(" " + exMessage + " in VC.FDFT2.011"); break; }
                                 }
                             }
                             catch (Exception ex) { string exMessage = string.Format("{0} exception caught", ex); Log.WriteErrorLog(" " + exMessage + " in VC.FDFT2.012"); continue; }
@@ -491,6 +492,7 @@ namespace MacMBoxExport
                     parentNode25.State = 2;
                     parentNode25.Parent = nodeTree;
                     nodeTree.NodeList.Add(parentNode25);
+                    parentID++;
                     inputOSTFilesList.Add(path);
                     this.BeginInvokeOnMainThread(() =>
                     {
@@ -498,10 +500,10 @@ namespace MacMBoxExport
                     });
 
                     defaultFolderDuplicateCheck.Clear();
-                    FileStream fs2;
-                    fs2 = new FileStream(path, FileMode.Open, FileAccess.Read);
+                    // Released when this input's pass ends, by finish, stop or exception.
+                    using FileStream fs2 = new FileStream(path, FileMode.Open, FileAccess.Read);
                     MboxLoadOptions options2 = new MboxLoadOptions();
-                    MboxrdStorageReader reader2 = new MboxrdStorageReader(fs2, options2);
+                    using MboxrdStorageReader reader2 = new MboxrdStorageReader(fs2, options2);
                     // The stream open and this first read sit outside the per-message try. A
                     // directly selected file that cannot be opened, or whose first message fails
                     // to parse, therefore aborts the whole scan with 1. A file found inside a
@@ -540,9 +542,9 @@ namespace MacMBoxExport
                                     {
                                         string defaultFolderList = values[i2];
                                         defaultFolderList = defaultFolderList.Replace("X-Gmail-Labels:", "");
-                                        defaultFolderList = defaultFolderList.Replace("Important,", "");
-                                        defaultFolderList = defaultFolderList.Replace(",Unread", "");
-                                        defaultFolderList = defaultFolderList.Replace("Archived,", "");
+                                        defaultFolderList = Regex.Replace(defaultFolderList, "(?<![^,])Important,", "");
+                                        defaultFolderList = Regex.Replace(defaultFolderList, ",Unread(?![^,])", "");
+                                        defaultFolderList = Regex.Replace(defaultFolderList, "(?<![^,])Archived,", "");
                                         defaultFolderList = defaultFolderList.Trim();
                                         CheckEncodedFolder(ref defaultFolderList);
 
@@ -572,7 +574,7 @@ namespace MacMBoxExport
                                                     if (retVal == 2)
                                                     {
                                                         string GPath = path + "/" + folderName;
-                                                        Node parentNode27 = new Node(folderName, path, truncatedPath2, parentID, fileInfoParentID, 3, 0, GPath, 1);
+                                                        Node parentNode27 = new Node(folderName, path, truncatedPath2, parentID, parentNode25.ID, 3, 0, GPath, 1);
                                                         if (parentNode27 == null)
                                                         {
                                                             var alert = new NSAlert()
@@ -613,7 +615,7 @@ namespace MacMBoxExport
                                                 if (retVal == 2)
                                                 {
                                                     string GPath = path + "/" + defaultFolderList;
-                                                    Node parentNode27 = new Node(defaultFolderList, path, truncatedPath2, parentID, fileInfoParentID, 3, 0, GPath, 1);
+                                                    Node parentNode27 = new Node(defaultFolderList, path, truncatedPath2, parentID, parentNode25.ID, 3, 0, GPath, 1);
                                                     if (parentNode25 == null)
                                                     {
                                                         var alert = new NSAlert()
@@ -654,11 +656,10 @@ namespace MacMBoxExport
                             }
                             catch (Exception ex) { string exMessage = string.Format("{0} exception caught", ex); Log.WriteErrorLog(" " + exMessage + " in VC.FDFT2.010"); DupeMessage2 = reader2.ReadNextMessage(); continue; }
                         }
-                        catch (Exception ex) { string exMessage = string.Format("{0} exception caught", ex); Log.WriteErrorLog(" " + exMessage + " in VC.FDFT2.011"); continue; }
+                        catch (Exception ex) { string exMessage = string.Format("{0} exception caught", ex); Log.WriteErrorLog(" " + exMessage + " in VC.FDFT2.011"); break; }
                     }
 
-                    // Unlike files found in a folder, GFlag is cleared here only when no message
-                    // carried labels.
+                    // GFlag is cleared only when no message carried labels.
                     if (GCount == 0)
                     {
                         parentNode25.GFlag = 0;

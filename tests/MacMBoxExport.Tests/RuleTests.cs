@@ -24,6 +24,20 @@ namespace MacMBoxExport.Tests
 		}
 
 		[Fact]
+		public void NestedLabel_FolderNodeKeepsItsOwnPathWhenALaterLevelStartsWithItsName()
+		{
+			using var app = new App();
+			Mbox.Write(app.Data + "/gmail.mbox", Mbox.Mail(subject: "m1", labels: "Work"), Mbox.Mail(subject: "m2", labels: "Work/Proj/Project1"),
+				Mbox.Mail(subject: "m3", labels: "Work/Proj"));
+			// row 3 is the "Proj" folder made for m2, row 4 the "Proj" node made for m3; only the folder stays picked
+			app.Run(JobTests.Scan("{data}/gmail.mbox") + "toggle Tab2Table 4\nshow Tab2Table\n" + JobTests.Export("click Tab4DefaultFolder\npick PopupNameCon Subject_DD-MM-YYYY\n"));
+			Assert.Equal(new[] { "5 rows", "[-] All Items", "[-] " + app.Data + "/gmail.mbox", "[-] Work", "[x] Proj", "[ ] Proj" }, app.Shown("Tab2Table"));
+			string root = Path.Combine(app.Exported, "data", "gmail.mbox");
+			Assert.Equal(new[] { "Work/Proj/Project1/m2_1-1-2024.msg", "Work/Proj/m3_1-1-2024.msg" },
+				Directory.GetFiles(root, "*.msg", SearchOption.AllDirectories).Select(f => Path.GetRelativePath(root, f)).OrderBy(f => f, System.StringComparer.Ordinal));
+		}
+
+		[Fact]
 		public void Scan_OfOnlyEmptyMboxFilesWarnsAndKeepsNextOff()
 		{
 			using var app = new App();

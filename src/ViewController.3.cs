@@ -818,7 +818,7 @@ namespace MacMBoxExport
                     Process.Start(logFileLocation);
                 }
                 Process.Start(strDestFilePath);
-                Process.Start("open", strDestFilePathTab3);
+                Process.Start("open", new[] { strDestFilePathTab3 });
             }
             catch (Exception ex)
             {
@@ -1065,7 +1065,9 @@ namespace MacMBoxExport
                 string errorString = string.Format("{0} exception caught", ex);
                 Log.WriteErrorLog(" " + errorString + " in VC.GTMC01");
                 // If the file cannot be opened, the count is 0 and the method returns early,
-                // leaving IntermediateProgressValue and IntermediateProgress as they were.
+                // leaving IntermediateProgressValue and IntermediateProgress as they were. A
+                // stream opened before the reader failed is closed first.
+                fileStream?.Close();
                 iTotalMailCount = 0;
                 return;
             }

@@ -111,6 +111,12 @@ namespace MacMBoxExport
                         {
                             string exStr = string.Format("{0} exception caught", ex);
                             Log.WriteErrorLog(" " + exStr + " in VC.Th042");
+                            // Like an empty file, so the lists stay in step with iFileCount.
+                            TotMailCountList.Insert(iFileCount, 0);
+                            TotExportedCountList.Insert(iFileCount, 0);
+                            ExportedStatusList.Insert(iFileCount, "Skipped");
+                            iFileCount++;
+                            iFileCountForDispaly++;
                             continue;
                         }
 
@@ -129,6 +135,8 @@ namespace MacMBoxExport
                         }
 
                         strParentFolder = strDestFilePath;
+                        // A file that takes the Gmail label branch below writes only .msg files.
+                        bool bLabelFile = inputListFinGTakeFlag[iFileCount] == 1 && bDefaultFolder;
 
                         try
                         {
@@ -142,7 +150,8 @@ namespace MacMBoxExport
 
                             strIMAPCurPath = strParentFolder;
 
-                            Directory.CreateDirectory(strParentFolder);
+                            if (!bLabelFile)
+                                Directory.CreateDirectory(strParentFolder);
                         }
                         catch (System.Exception ex)
                         {
@@ -181,12 +190,12 @@ namespace MacMBoxExport
                             try
                             {
                                 // FileMode.Create overwrites an existing output file. The writer
-                                // and stream are created for every file, including ones that take
-                                // the label branch, and are disposed after each file.
-                                finalMailStream = new FileStream(strOutPutPath, FileMode.Create, FileAccess.Write);
+                                // and stream are created for every file that does not take the
+                                // label branch, and are disposed after each file.
+                                finalMailStream = bLabelFile ? null : new FileStream(strOutPutPath, FileMode.Create, FileAccess.Write);
                                 MboxSaveOptions saveOptions = new MboxSaveOptions();
                                 
-                                finalMboxWriter = new MboxrdStorageWriter(finalMailStream, saveOptions);
+                                finalMboxWriter = bLabelFile ? null : new MboxrdStorageWriter(finalMailStream, saveOptions);
                             }
                             catch (Exception ex)
                             {
@@ -267,6 +276,13 @@ namespace MacMBoxExport
                             {
                                 string exStr = string.Format("{0} exception caught", ex);
                                 Log.WriteErrorLog(" " + exStr + " in VC.Th046");
+                                finalMboxWriter.Dispose();
+                                finalMailStream.Dispose();
+                                TotMailCountList.Insert(iFileCount, 0);
+                                TotExportedCountList.Insert(iFileCount, 0);
+                                ExportedStatusList.Insert(iFileCount, "Skipped");
+                                iFileCount++;
+                                iFileCountForDispaly++;
                                 continue;
                             }
 
@@ -453,8 +469,8 @@ namespace MacMBoxExport
                                     #region affHYD014
                                     try
                                     {
-                                        // If reloading the temp copy fails, the empty catch drops
-                                        // the message without logging it. bMsgLinkedAlternateView
+                                        // If reloading the temp copy fails, the error is logged and
+                                        // the message is written as it was read. bMsgLinkedAlternateView
                                         // is reset only on success, but it is cleared again at the
                                         // top of the next pass.
                                         if (bMsgLinkedAlternateView)
@@ -469,8 +485,11 @@ namespace MacMBoxExport
                                                 File.Delete(AttachmentsTempFilePath);
                                                 bMsgLinkedAlternateView = false;
                                             }
-                                            catch
+                                            catch (Exception ex)
                                             {
+                                                string exStr = string.Format("{0} exception caught", ex);
+                                                Log.WriteErrorLog(" " + exStr + " in VC.Th050");
+                                                finalMboxWriter.WriteMessage(nextMessage);
                                             }
                                             #endregion LinkResourceFailCatch
                                         }
@@ -662,6 +681,11 @@ namespace MacMBoxExport
                             {
                                 string exStr = string.Format("{0} exception caught", ex);
                                 Log.WriteErrorLog(" " + exStr + " in VC.Th058");
+                                TotMailCountList.Insert(iFileCount, 0);
+                                TotExportedCountList.Insert(iFileCount, 0);
+                                ExportedStatusList.Insert(iFileCount, "Skipped");
+                                iFileCount++;
+                                iFileCountForDispaly++;
                                 continue;
                             }
 
@@ -919,7 +943,6 @@ namespace MacMBoxExport
                                                 string exStr = string.Format("{0} exception caught", ex);
                                                 Log.WriteErrorLog(" " + exStr + " in VC.Th061");
                                                 Log.WriteErrorLog("Source File: " + strInput + "  Message Index: " + iExportedMailCount.ToString());
-                                                nextMessage = mboxReader.ReadNextMessage();
                                                 continue;
                                             }
                                                 
@@ -985,10 +1008,8 @@ namespace MacMBoxExport
                                                 {
                                                     string exStr = string.Format("{0} exception caught", ex);
                                                     Log.WriteErrorLog(" " + exStr + " in VC.Th063");
-                                                    nextMessage = mboxReader.ReadNextMessage();
-                                                    // This continue acts on the label loop, and
-                                                    // nextMessage has already moved on. Any labels still
-                                                    // left in this loop are saved from the next message.
+                                                    // This continue acts on the label loop, so any labels
+                                                    // still left in it are saved from the same message.
                                                     continue;
                                                 }
                                             }

@@ -240,51 +240,59 @@ namespace MacMBoxExport
                     if (File.Exists(pfileini))
                     {
                         StreamReader sr = new StreamReader(pfileini);
-                        if (sr != null)
+                        // The reader in use is closed however the reading ends.
+                        try
                         {
-                            string line = "";
-                            int iProfNo = 0;
-                            int iProfMax = 0;
-                            while ((line = sr.ReadLine()) != null)
+                            if (sr != null)
                             {
-                                if (line.StartsWith("[Profile", StringComparison.OrdinalIgnoreCase))
+                                string line = "";
+                                int iProfNo = 0;
+                                int iProfMax = 0;
+                                while ((line = sr.ReadLine()) != null)
                                 {
-                                    // Takes the number between "[Profile" and the closing bracket,
-                                    // so "[Profile3]" gives Substring(8, 1) = "3". A header like
-                                    // "[Profiles]" makes int.Parse throw, and the outer catch then
-                                    // returns the path found so far, which is still empty here.
-                                    iProfNo = int.Parse(line.Substring(8, line.Length - 9));
-                                    if (iProfNo > iProfMax)
+                                    if (line.StartsWith("[Profile", StringComparison.OrdinalIgnoreCase))
                                     {
-                                        iProfMax = iProfNo;
+                                        // Takes the number between "[Profile" and the closing bracket,
+                                        // so "[Profile3]" gives Substring(8, 1) = "3". A header like
+                                        // "[Profiles]" makes int.Parse throw, and the outer catch then
+                                        // returns the path found so far, which is still empty here.
+                                        iProfNo = int.Parse(line.Substring(8, line.Length - 9));
+                                        if (iProfNo > iProfMax)
+                                        {
+                                            iProfMax = iProfNo;
+                                        }
                                     }
                                 }
-                            }
-                            sr.Close();
-                            // Second pass from the top, this time looking for the highest-numbered
-                            // profile section. With no [ProfileN] sections at all, iProfMax stays
-                            // 0 and "[Profile0]" is searched.
-                            sr = new StreamReader(pfileini);
-                            string strSearchString = "[Profile" + iProfMax.ToString() + "]";
+                                sr.Close();
+                                // Second pass from the top, this time looking for the highest-numbered
+                                // profile section. With no [ProfileN] sections at all, iProfMax stays
+                                // 0 and "[Profile0]" is searched.
+                                sr = new StreamReader(pfileini);
+                                string strSearchString = "[Profile" + iProfMax.ToString() + "]";
 
-                            while ((line = sr.ReadLine()) != null)
-                            {
-                                // The search string includes the closing bracket, so looking for
-                                // "[Profile1]" never matches "[Profile10]".
-                                if (line.StartsWith(strSearchString, StringComparison.OrdinalIgnoreCase))
+                                while ((line = sr.ReadLine()) != null)
                                 {
-                                    // Assumes the path entry is the third line after the section
-                                    // header. The first five characters, the length of a "Path="
-                                    // key, are dropped. If the file ends early, line is null and
-                                    // the outer catch returns an empty string.
-                                    sr.ReadLine();
-                                    sr.ReadLine();
-                                    line = sr.ReadLine();
-                                    LocalFoldersPath = line.Remove(0, 5);
-                                    LocalFoldersPath = ThunderBirdInfoPath + "/" + LocalFoldersPath + "/Mail/Local Folders";
-                                    break;
+                                    // The search string includes the closing bracket, so looking for
+                                    // "[Profile1]" never matches "[Profile10]".
+                                    if (line.StartsWith(strSearchString, StringComparison.OrdinalIgnoreCase))
+                                    {
+                                        // Assumes the path entry is the third line after the section
+                                        // header. The first five characters, the length of a "Path="
+                                        // key, are dropped. If the file ends early, line is null and
+                                        // the outer catch returns an empty string.
+                                        sr.ReadLine();
+                                        sr.ReadLine();
+                                        line = sr.ReadLine();
+                                        LocalFoldersPath = line.Remove(0, 5);
+                                        LocalFoldersPath = ThunderBirdInfoPath + "/" + LocalFoldersPath + "/Mail/Local Folders";
+                                        break;
+                                    }
                                 }
+                                sr.Close();
                             }
+                        }
+                        finally
+                        {
                             sr.Close();
                         }
                     }
@@ -540,7 +548,7 @@ namespace MacMBoxExport
             {
                 string innerMessageFetchTablesInServer = string.Format("{0} exception caught", ex);
                 Log.WriteErrorLog(" " + innerMessageFetchTablesInServer + " in VC.IAA02");
-                IMAPAppendAlertReturnFlag = 0;
+                IMAPAppendAlertReturnFlag = 1;
             }
         }
 
@@ -692,7 +700,7 @@ namespace MacMBoxExport
                 }
                 try
                 {
-                    CSVString += dblQuotes.ToString() + mapiMessageObj.Subject + dblQuotes.ToString() + comma.ToString();
+                    CSVString += dblQuotes.ToString() + mapiMessageObj.Subject.Replace("\"", "") + dblQuotes.ToString() + comma.ToString();
                 }
                 catch (Exception emailCSVErrEx2)
                 {
@@ -817,7 +825,7 @@ namespace MacMBoxExport
                             // file is sanitised below.
                             strAttachments += strAttFileName;
                             strAttachments += "; ";
-                            strAttFileName.Trim();
+                            strAttFileName = strAttFileName.Trim();
                             // Separator and reserved characters, plus tab and newline, become "_".
                             // Without this, a "/" in a name would turn savePath into a subfolder
                             // path.
@@ -902,7 +910,7 @@ namespace MacMBoxExport
                 if (((mailMessages.Subject)).ToString().Length > 0)
                 {
                     Subjectne = ((mailMessages.Subject)).ToString();
-                    Subjectne.Trim();
+                    Subjectne = Subjectne.Trim();
                     Subjectne = Subjectne.Replace(':', '_');
                     Subjectne = Subjectne.Replace('*', '_');
                     Subjectne = Subjectne.Replace('?', '_');

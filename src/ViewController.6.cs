@@ -34,34 +34,45 @@ namespace MacMBoxExport
 			str = str + "1" + ".pdf";
 			String src = (strFile);
 			PdfDocument pdfDoc = new PdfDocument(new PdfReader(src), new PdfWriter(str));
-			PdfCanvas canvas = new PdfCanvas(pdfDoc.GetFirstPage().NewContentStreamBefore(), new PdfResources(), pdfDoc);
-			var fontProgram = FontProgramFactory.CreateFont("Helvetica");
-			
-			PdfFont font = PdfFontFactory.CreateFont(fontProgram);
-
-			int n = pdfDoc.GetNumberOfPages();
-			// iText numbers pages from 1, so the loop runs 1..n inclusive.
-			for (int i = 1; i <= n; i++)
+			try
 			{
+				PdfCanvas canvas = new PdfCanvas(pdfDoc.GetFirstPage().NewContentStreamBefore(), new PdfResources(), pdfDoc);
+				var fontProgram = FontProgramFactory.CreateFont("Helvetica");
+			
+				PdfFont font = PdfFontFactory.CreateFont(fontProgram);
 
-				PdfCanvas canvas1 = new PdfCanvas(pdfDoc.GetPage(i));
-				canvas1.SetFillColor(ColorConstants.RED);
-				Paragraph p = new Paragraph("www.watermark.example").SetFont(font).SetFontSize(30);
+				int n = pdfDoc.GetNumberOfPages();
+				// iText numbers pages from 1, so the loop runs 1..n inclusive.
+				for (int i = 1; i <= n; i++)
+				{
 
-				// Save/RestoreState limit the 50% fill opacity and red colour to the watermark, so
-				// content added to the page later is not faded.
-				canvas1.SaveState();
-				PdfExtGState gs1 = new PdfExtGState();
-				gs1.SetFillOpacity(0.5f);
-				canvas1.SetExtGState(gs1);
-				// The text is centred at x=297, y=450 in PDF points from the lower-left corner.
-				// 297 is about half of the 595-point A4 width, and the angle 0 keeps it
-				// horizontal.
-				new iText.Layout.Canvas(canvas1, pdfDoc, pdfDoc.GetDefaultPageSize())
-					.ShowTextAligned(p, 297, 450, 1, TextAlignment.CENTER, VerticalAlignment.BOTTOM, 0);
-				canvas1.RestoreState();
+					PdfCanvas canvas1 = new PdfCanvas(pdfDoc.GetPage(i));
+					canvas1.SetFillColor(ColorConstants.RED);
+					Paragraph p = new Paragraph("www.watermark.example").SetFont(font).SetFontSize(30);
+
+					// Save/RestoreState limit the 50% fill opacity and red colour to the watermark, so
+					// content added to the page later is not faded.
+					canvas1.SaveState();
+					PdfExtGState gs1 = new PdfExtGState();
+					gs1.SetFillOpacity(0.5f);
+					canvas1.SetExtGState(gs1);
+					// The text is centred at x=297, y=450 in PDF points from the lower-left corner.
+					// 297 is about half of the 595-point A4 width, and the angle 0 keeps it
+					// horizontal.
+					new iText.Layout.Canvas(canvas1, pdfDoc, pdfDoc.GetDefaultPageSize())
+						.ShowTextAligned(p, 297, 450, 1, TextAlignment.CENTER, VerticalAlignment.BOTTOM, 0);
+					canvas1.RestoreState();
 
 
+				}
+			}
+			catch
+			{
+				// A failed stamp still closes the document, so neither file stays open, and the
+				// partial copy is removed.
+				pdfDoc.Close();
+				System.IO.File.Delete(str);
+				throw;
 			}
 
 
@@ -650,7 +661,12 @@ namespace MacMBoxExport
 						if (int.Parse(EDate.SelectedItem.Title) > 29)
 							TryLogged(() => EDate.SelectItem(28), "EC01");
 						else
+						{
+							// Re-adding an existing "29" removes and appends it, so the index is restored.
+							nint index = EDate.IndexOfSelectedItem;
 							TryLogged(() => EDate.AddItem("29"), "EC02");
+							EDate.SelectItem(index);
+						}
 						TryLogged(() => EDate.RemoveItem("30"), "EC03");
 						TryLogged(() => EDate.RemoveItem("31"), "EC04");
 					}

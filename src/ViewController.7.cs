@@ -50,7 +50,11 @@ namespace MacMBoxExport
     				}
 					else
 					{
+						// Re-adding an existing "29" removes and appends it, so the selected
+						// index is restored afterwards.
+						nint iSelIdx = SDate.IndexOfSelectedItem;
 						try { SDate.AddItem("29"); } catch { }
+						SDate.SelectItem(iSelIdx);
     				}
 
 					try { SDate.RemoveItem("30"); } catch { }

@@ -1,680 +1,289 @@
 using System;
 using System.Collections.Generic;
-using System.Text;
-using System.Text.RegularExpressions;
+using System.ComponentModel;
 using System.IO;
-using Encoding = System.Text.Encoding;
+using System.Security.Cryptography;
+using System.Text;
+
 using AppKit;
 using Foundation;
+
 using Aspose.Email;
-using Aspose.Email.Storage.Mbox;
-using Aspose.Email.Mime;
+using Aspose.Email.Clients.Exchange;
+using Aspose.Email.Clients.Exchange.WebService;
+using Aspose.Email.Clients.Imap;
+using Aspose.Email.Mapi;
+using Microsoft.Identity.Client;
 
 namespace MacMBoxExport
 {
-    public partial class ViewController : NSViewController
-    {
-        /// <summary>
-        /// Builds the Tab 2 tree from inputList. Entries ending in "_D" are folders scanned
-        /// recursively; others are single mailbox files. Returns 1 on any abort, 2 when no mailbox
-        /// file was added, and 0 otherwise. A stop request still returns 0 or 2 with a partial
-        /// tree.
-        /// </summary>
-        public int FillDataforTab2()
-        {
-            // IDs for new nodes are taken from parentID, counting up. parentID2 is the parent ID
-            // given to top-level entries.
-            long parentID = 102; long parentID2 = 101;
-            long fileInfoParentID = 0;
-            try
-            {
-                // Tree and lists are reset so each scan starts empty. The count of
-                // inputOSTFilesList at the end decides between 0 and 2.
-                nodeTree.NodeList.Clear();
-                nodeTree.State = 2;
-                inputOSTFilesList.Clear();
-                inputListFullDirPath.Clear();
-                inputListFinRoot.Clear();
+	[Register("ViewController")]
+	public partial class ViewController : NSViewController
+	{
+		// Tab1: inputList holds file paths and folder paths with "_D", index-aligned with the table rows.
+		List<string> inputList = new List<string>();
+		Tab1TableDataSource Tab1DataSourceObj = new Tab1TableDataSource();
 
-                foreach (string path in inputList)
-                {
-                    if (Tab2StopFlag == 1)
-                        break;
-                    // The "_D" suffix marks a folder entry, and the two characters are removed to
-                    // get its path, e.g. "/data/Mail_D" scans "/data/Mail". Any entry ending in
-                    // "_D" is taken as a folder.
-                    if (path.EndsWith("_D", StringComparison.Ordinal))
-                    {
-                        int j = path.Length;//Remove _D..
-                        string newpath = path.Remove(j - 2);
-                        string path2 = "*.*";
-                        // EnumerateFiles is lazy, so an error while walking the folder is raised
-                        // by the foreach below. That is outside its per-file try, so the whole
-                        // scan ends with 1. "*.*" also matches names without an extension.
-                        var files = Directory.EnumerateFiles(newpath, path2, System.IO.SearchOption.AllDirectories);
-                        Node newParentNode = new Node(newpath, newpath, " ", parentID, parentID2, 1, 0, "", 1);
-                        if (newParentNode == null)
-                        {
-                            var alert = new NSAlert()
-                            {
-                                AlertStyle = NSAlertStyle.Critical,
-                                Icon = NSImage.ImageNamed(NSImageName.Caution),
-                                MessageText = "Error",
-                                InformativeText = "Memory allocation error during dir1 Tree creation."
-                            };
-                            alert.RunModal();
-                            Log.WriteErrorLog("FileInfo: " + newpath + " Memory allocation error in VC.FDFT2.001");
-                           return 1;
-                        }
-                        newParentNode.Parent = nodeTree;
-                        newParentNode.State = 2;
-                        nodeTree.NodeList.Add(newParentNode);
-                        fileInfoParentID = parentID;
-                        parentID++;
-                        // k3 and newParentNode3 keep the directory node and its ID, because
-                        // newParentNode is moved down to a deeper folder for each file.
-                        long k3 = fileInfoParentID; Node newParentNode3 = newParentNode;
-                        foreach (string subPath in files)
-                        {
-                            // Any failure for one file is logged and the next file is tried.
-                            // Folder and file nodes already added for it stay in the tree.
-                            try
-                            {
-                                // The main-thread update is posted without waiting, so the scan
-                                // goes on while it is shown.
-                                Tab2StatusUpdateStr = subPath;
-                                this.BeginInvokeOnMainThread(() =>
-                                {
-                                    Tab2ScanInProgressStatusUpdate();
-                                });
-                                // This break leaves only the file loop; the check at the top of
-                                // the input loop then ends the scan.
-                                if (Tab2StopFlag == 1)
-                                    break;
-                                FileInfo fi = new FileInfo(subPath);
-                                // A file qualifies when "mbox" appears anywhere in its name, in
-                                // any case, e.g. "Inbox.MBOX" or "mbox_old.txt". Both lookups are
-                                // identical.
-                                int newParenttempLastIndex = fi.Name.LastIndexOf("mbox", StringComparison.CurrentCultureIgnoreCase);
-                                int lastIndex = fi.Name.LastIndexOf("mbox", StringComparison.CurrentCultureIgnoreCase);
-                                if (newParenttempLastIndex == -1 && lastIndex == -1)
-                                    continue;
-                                // Empty files are neither added to the tree nor counted in
-                                // inputOSTFilesList.
-                                if (fi.Length <= 0)
-                                    continue;
-                                Node tempparentNode4 = newParentNode3;
-                                int index = 0;
-                                // The search starts at this input's directory node. When FindNode
-                                // returns 1, building resumes from the node it handed back and
-                                // from split index `index`, so only the missing folder levels are
-                                // added. Any other result rebuilds the chain from the directory
-                                // node.
-                                int retVal = FindNode(ref tempparentNode4, newpath, subPath, ref index);
-                                Node tempParentNode2 = newParentNode;
-                                // A null split aborts the whole scan with 1, not just this file.
-                                string[] split = getSubDirInfo(newpath, subPath);
-                                if (split == null)
-                                {
-                                    Log.WriteErrorLog("VC.FDFT2.002");
-                                    return 1;
-                                }
+		// Tab2: the scanned tree and what the scan found.
+		Node nodeTree = new Node("All Items", "", "", 101, 0, 1, 0, "", 1);
+		List<string> inputOSTFilesList = new List<string>();
+		List<string> defaultFolderDuplicateCheck = new List<string>();
+		int Tab2StopFlag = 0;
+		string Tab2StatusUpdateStr = "";
 
-                                // Create Tree with the directory label 
-                                if (retVal == 1)
-                                {
-                                    fileInfoParentID = k3;
-                                    newParentNode = tempparentNode4;
-                                    // The last element of split is left out; it is the file itself
-                                    // and gets its own node below.
-                                    for (int k1 = index; k1 < (split.Length - 1); k1++)
-                                    {
-                                        tempParentNode2 = new Node(split[k1], split[k1], " ", parentID, fileInfoParentID, 1, 0, "", 1);
-                                        if (tempParentNode2 == null)
-                                        {
-                                            var alert = new NSAlert()
-                                            {
-                                                AlertStyle = NSAlertStyle.Critical,
-                                                Icon = NSImage.ImageNamed(NSImageName.Caution),
-                                                MessageText = "Memory allocation error during dir2 Tree creation."
-                                            };
-                                            alert.RunModal();
-                                            Log.WriteErrorLog("FileInfo1: " + newpath + "FileInfo2: " + subPath +" Memory allocation error in VC.FDFT2.003");
-                                            return 1;
-                                        }
-                                        tempParentNode2.State = 2;
-                                        tempParentNode2.Parent = newParentNode;
-                                        newParentNode.NodeList.Add(tempParentNode2);
-                                        fileInfoParentID = parentID;
-                                        parentID++;
-                                        newParentNode = tempParentNode2;
-                                    }
-                                }
-                                else
-                                {
-                                    fileInfoParentID = k3;
-                                    newParentNode = newParentNode3;
-                                    foreach (string part in split)
-                                    {
-                                        // Stops at the first component equal to the file name, so
-                                        // only folder levels are turned into nodes.
-                                        if (part == fi.Name)
-                                            break;
+		// What GetSelectedItems picked from the tree, index-aligned per file.
+		List<string> inputListFin = new List<string>();
+		List<string> inputListFinRoot = new List<string>();
+		List<int> inputListFinGTakeFlag = new List<int>();
+		List<string> inputListFinGTakeName = new List<string>();
+		List<string> inputListFullDirPath = new List<string>();
 
-                                        tempParentNode2 = new Node(part, part, " ", parentID, fileInfoParentID, 1, 0, "", 1);
-                                        if (tempParentNode2 == null)
-                                        {
-                                            var alert = new NSAlert()
-                                            {
-                                                AlertStyle = NSAlertStyle.Critical,
-                                                Icon = NSImage.ImageNamed(NSImageName.Caution),
-                                                MessageText = "Memory allocation error during dir3 Tree creation."
-                                            };
-                                            alert.RunModal();
-                                            Log.WriteErrorLog("FileInfo1: " + newpath + "FileInfo2: " + subPath + " Memory allocation error in VC.FDFT2.004");
-                                            return 1;
-                                        }
-                                        tempParentNode2.State = 2;
-                                        tempParentNode2.Parent = newParentNode;
-                                        newParentNode.NodeList.Add(tempParentNode2);
-                                        fileInfoParentID = parentID;
-                                        parentID++;
-                                        newParentNode = tempParentNode2;
-                                    }
-                                }
+		// Tab3 options.
+		bool bDateFlag = false;
+		DateTime nsDate1, nsDate2;
+		bool bFromDup, bToDup, bCcDup, bSubDup, bBodyDup, bAttDup, bTimeDup;
+		bool bFolder = false;
+		bool bDefaultFolder = false;
+		int SelectedNamingCon = 0;
+		HashSet<string> hashList = new HashSet<string>();
+		string strDestFilePathTab3 = "";
+		string strDestFilePath = "";
 
-                                // Create Tree with the Root label
-                                string truncatedPath = "", dirLable = "";
-                                int secondLastIndex;
-                                string dir = newpath;
-                                // A trailing slash is dropped first, so "/data/Mail/" gives root
-                                // label "Mail" just as "/data/Mail" does.
-                                int lastIndex2 = newpath.LastIndexOf("/", StringComparison.CurrentCulture);
-                                if (lastIndex2 == newpath.Length - 1)
-                                {
-                                    dir = newpath.Remove(newpath.Length - 1);
-                                    lastIndex2 = dir.LastIndexOf("/", StringComparison.CurrentCulture);
-                                }
-                                if (lastIndex2 != -1)
-                                {
-                                    dirLable = dir.Substring(lastIndex2 + 1);    // Root label
-                                }
+		// Tab4 progress, one entry a file in the per-file lists.
+		Tab4TableDataSource Tab4DataSourceObj = new Tab4TableDataSource();
+		List<int> TotMailCountList = new List<int>();
+		List<int> TotExportedCountList = new List<int>();
+		List<string> ExportedStatusList = new List<string>();
+		int iFileCount = 0;
+		int iFileCountForDispaly = 0;
+		int iTotalMailCount = 0;
+		int iExportedMailCount = 0;
+		int iProgressFlag = 0;
+		double ProgressValue = 0;
+		double FileProgress = 0;
+		double IntermediateProgress = 0;
+		double IntermediateProgressValue = 0;
+		bool StopFlag = false;
+		bool SkipFile = false;
+		string strExpString = "";
 
-                                int lastIndex3 = subPath.LastIndexOf("/", StringComparison.CurrentCulture);
+		// Product type, appearance mode (1 light, 2 dark) and export type.
+		string strProductType = "1";
+		int iBKMode = 1;
+		int iExportType = 0;
+		int TBInstallFlag = 0;
 
-                                if (lastIndex3 != -1)
-                                {
-                                    truncatedPath = subPath.Substring(0, lastIndex3);        //Trim the actual file name
-                                    // The root label starts just past the last slash of the
-                                    // scanned folder. For example, root "/data/Mail" and subPath
-                                    // "/data/Mail/Old/Mail/x.mbox" give "Mail/Old/Mail".
-                                    secondLastIndex = lastIndex2 + 1;
-                                    truncatedPath = truncatedPath.Substring(secondLastIndex);   // TrimMed file path to Root label
-                                }
+		// IMAP and EWS sessions.
+		ImapClient imapClient;
+		string IMAPEmail = "", IMAPPass = "", IMAPHost = "", IMAPPort = "993";
+		string IMAPDestPath = "", strIMAPCurPath = "";
+		int IMAPAppendAlertReturnFlag = 0;
+		IEWSClient Client;
+		ExchangeMailboxInfo mailboxInfo;
+		Aspose.Email.Clients.OAuthNetworkCredential credentialsTarget;
+		IPublicClientApplication publicClientAppBkpTarget;
+		string strOffice365URINameTarget = "";
+		int iAsyncThreadRet = 0;
 
-                                // Built with 2 where folder nodes use 1. Its third field holds the
-                                // path from the root label, e.g. root "/data/Mail" and
-                                // "/data/Mail/Work/Inbox.mbox" give "Mail/Work".
-                                Node thirdParentNode26 = new Node(new FileInfo(subPath).Name, subPath, truncatedPath, parentID, fileInfoParentID, 2, 0, "", 1);
-                                if (thirdParentNode26 == null)
-                                {
-                                    var alert = new NSAlert()
-                                    {
-                                        AlertStyle = NSAlertStyle.Critical,
-                                        Icon = NSImage.ImageNamed(NSImageName.Caution),
-                                        MessageText = "Memory allocation error during dir4 Tree creation."
-                                    };
-                                    alert.RunModal();
-                                    Log.WriteErrorLog(" Memory allocation error in VC.FDFT2.005");
-                                    return 1;
-                                }
+		static readonly string CONFIGFILEPATH = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify) + "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR;
+		static readonly string CONFIGFILENAMEWITHPATH = CONFIGFILEPATH + "/" + Constants.CONFIGFILE;
 
-                                // The file is counted before its messages are read, so a file
-                                // whose messages fail to parse still makes the method return 0.
-                                inputOSTFilesList.Add(subPath);
-                                thirdParentNode26.State = 2;
-                                thirdParentNode26.Parent = tempParentNode2;
-                                tempParentNode2.NodeList.Add(thirdParentNode26);
-                                parentID++;
+		public ViewController(IntPtr handle) : base(handle)
+		{
+		}
 
-                                this.BeginInvokeOnMainThread(() =>
-                                {
-                                    RefreshTab2();
-                                });
+		public override void ViewDidLoad()
+		{
+			base.ViewDidLoad();
+			try
+			{
+				// Log writes into this folder and does not create it.
+				Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + "/" + Constants.PRODUCTROOTDIR + "/" + Constants.PRODUCTNAMEDIR);
 
-                                // Clearing per file makes label de-duplication apply within one
-                                // mailbox file only. The same label in another file gets its own
-                                // node there.
-                                defaultFolderDuplicateCheck.Clear();
-                                // The stream and reader are released when the per-file try ends,
-                                // however it ends.
-                                using FileStream fs = new FileStream(subPath, FileMode.Open, FileAccess.Read);
-                                MboxLoadOptions options = new MboxLoadOptions();
-                                using MboxrdStorageReader reader = new MboxrdStorageReader(fs, options);
-                                // A failure on this first read is caught by the per-file handler.
-                                // The file node then stays in the tree without label nodes.
-                                MailMessage DupeMessage = reader.ReadNextMessage();
-                                int C = 0;
-                                while (DupeMessage != null)
-                                {
-                                    if (Tab2StopFlag == 1)
-                                        break;
-                                    try
-                                    {
-                                        bool GFlag = false;
-                                        HeaderCollection Headers = DupeMessage.Headers;
-                                        for (int i1 = 0; i1 < Headers.Count; i1++)
-                                        {
-                                            try
-                                            {
-                                                // The key must match "X-Gmail-Labels" exactly, case
-                                                // included.
-                                                if (Headers.GetKey(i1) == "X-Gmail-Labels")
-                                                {
-                                                    GFlag = true;
-                                                    break;
-                                                }
-                                            }
-                                            catch (Exception ex) { string exMessage = string.Format("{0} exception caught", ex); Log.WriteErrorLog(" " + exMessage + " in VC.FDFT2.006"); continue; }
-                                        }
-                                        if (GFlag == true)
-                                        {
-                                            // A message may carry several label headers, and each
-                                            // value is parsed on its own.
-                                            string[] values = Headers.GetValues("X-Gmail-Labels");
-                                            for (int i2 = 0; i2 < values.Length; i2++)
-                                            {
-                                                try
-                                                {
-                                                    string defaultFolderList = values[i2];
-                                                    // Gmail system labels are stripped only in these
-                                                    // comma positions. For example,
-                                                    // "Archived,Important,Work/Projects,Unread" becomes
-                                                    // "Work/Projects", while a trailing "Important" or a
-                                                    // leading "Unread" stays as a label. Only whole labels
-                                                    // match, so "NotImportant,Home" stays as it is.
-                                                    defaultFolderList = defaultFolderList.Replace("X-Gmail-Labels:", "");
-                                                    defaultFolderList = Regex.Replace(defaultFolderList, "(?<![^,])Important,", "");
-                                                    defaultFolderList = Regex.Replace(defaultFolderList, ",Unread(?![^,])", "");
-                                                    defaultFolderList = Regex.Replace(defaultFolderList, "(?<![^,])Archived,", "");
-                                                    defaultFolderList = defaultFolderList.Trim();
-                                                    CheckEncodedFolder(ref defaultFolderList);
+				Tab1Table.DataSource = Tab1DataSourceObj;
+				Tab1Table.Delegate = new Tab1TableDelegate(Tab1DataSourceObj);
+				Tab2Table.DataSource = new Tab2TableDataSource(nodeTree);
+				Tab2Table.Delegate = new Tab2TableDelegate();
+				Tab4Table.DataSource = Tab4DataSourceObj;
+				Tab4Table.Delegate = new Tab4TableDelegate(Tab4DataSourceObj);
 
-                                                    // Every label before a comma is handled inside this
-                                                    // loop. The text after the last comma is left in
-                                                    // defaultFolderList and handled after the loop. A
-                                                    // label that itself contains a comma is split into
-                                                    // two.
-                                                    while (true)
-                                                    {
-                                                        int firstIndex = defaultFolderList.IndexOf(',', 0);
-                                                        if (firstIndex == -1)
-                                                            break;
-                                                        string folderName = defaultFolderList.Substring(0, firstIndex);
-                                                        // The name's bytes in Encoding.Default are reread as
-                                                        // UTF-8. Where Encoding.Default is UTF-8, the name
-                                                        // comes back unchanged.
-                                                        byte[] utf8Bytes = Encoding.Default.GetBytes(folderName);
-                                                        folderName = Encoding.UTF8.GetString(utf8Bytes);
-                                                        defaultFolderList = defaultFolderList.Remove(0, firstIndex + 1);
-                                                        if (!defaultFolderDuplicateCheck.Contains(folderName))
-                                                        {
-                                                            defaultFolderDuplicateCheck.Add(folderName);
-                                                            string fileName2 = "";
-                                                            // A nested label such as "Work/Projects" passes its
-                                                            // leaf "Projects" with mode 2 and the full label in
-                                                            // the sub path. Its return value is not used.
-                                                            int index2 = folderName.LastIndexOf("/");
-                                                            if (index2 != -1)
-                                                            {
-                                                                fileName2 = folderName.Substring(index2 + 1);
-                                                                string subDirTempPath2 = subPath + "/" + folderName;
-                                                                createTreeForSubDir(subPath, subDirTempPath2, thirdParentNode26, fileName2, new FileInfo(subPath).Name, truncatedPath, 2);
-                                                            }
-                                                            else
-                                                            {
-                                                                string subDirTempPath2 = subPath + "/" + folderName;
-                                                                int retVal1 = createTreeForSubDir(subPath, subDirTempPath2, thirdParentNode26, folderName, new FileInfo(subPath).Name, truncatedPath, 1);
-                                                                // Only a plain label for which createTreeForSubDir
-                                                                // returns 2 gets a node added here. That node is a
-                                                                // child of the file node and carries the file path
-                                                                // and subPath + "/" + label.
-                                                                if (retVal1 == 2)
-                                                                {
-                                                                    string GPath = subPath + "/" + folderName;
-                                                                    Node GroupParentNode26 = new Node(folderName, subPath, truncatedPath, parentID, fileInfoParentID, 3, 0, GPath, 1);
-                                                                    if (thirdParentNode26 == null)
-                                                                    {
-                                                                        var alert = new NSAlert()
-                                                                        {
-                                                                            AlertStyle = NSAlertStyle.Critical,
-                                                                            Icon = NSImage.ImageNamed(NSImageName.Caution),
-                                                                            MessageText = "Memory allocation error during dir4 Tree creation."
-                                                                        };
-                                                                        alert.RunModal();
-                                                                        Log.WriteErrorLog(" Memory allocation error in VC.FDFT2.007");
-                                                                        return 1;
-                                                                    }
+				// Years from 1990 up to this one; the end year starts on this one.
+				for (int iYear = 1990; iYear <= DateTime.Now.Year; iYear++)
+				{
+					SYear.AddItem(iYear.ToString());
+					EYear.AddItem(iYear.ToString());
+				}
+				EYear.SelectItem(DateTime.Now.Year - 1990);
 
-                                                                    // The same path is added once more for each label
-                                                                    // node, so inputOSTFilesList can hold one file many
-                                                                    // times.
-                                                                    inputOSTFilesList.Add(subPath);
-                                                                    GroupParentNode26.State = 2;
-                                                                    GroupParentNode26.Parent = thirdParentNode26;
-                                                                    thirdParentNode26.NodeList.Add(GroupParentNode26);
-                                                                }
-                                                            }
-                                                        }
+				// As the LicModalSegue handler reads it; a missing config file gives "1", the trial.
+				strProductType = ReadEntryFromConfigFile(Constants.CONFIGFILE, "PType:");
+				if (strProductType != "2" && strProductType != "3")
+				{
+					strProductType = "1";
+				}
+				Constants.strProdTypeG = strProductType;
+				ActLic.Hidden = strProductType != "1";
+				ActLic.Enabled = strProductType == "1";
 
-                                                    }
-                                                    if (!defaultFolderDuplicateCheck.Contains(defaultFolderList))
-                                                    {
-                                                        defaultFolderDuplicateCheck.Add(defaultFolderList);
-                                                        string fileName3 = "";
-                                                        int index3 = defaultFolderList.LastIndexOf("/");
-                                                        if (index3 != -1)
-                                                        {
-                                                            fileName3 = defaultFolderList.Substring(index3 + 1);
-                                                            string subDirTempPath3 = subPath + "/" + defaultFolderList;
-                                                            createTreeForSubDir(subPath, subDirTempPath3, thirdParentNode26, fileName3, new FileInfo(subPath).Name, truncatedPath, 2);
-                                                        }
-                                                        else
-                                                        {
-                                                            string subDirTempPath3 = subPath + "/" + defaultFolderList;
-                                                            int retVal2 = createTreeForSubDir(subPath, subDirTempPath3, thirdParentNode26, defaultFolderList, new FileInfo(subPath).Name, truncatedPath, 1);
-                                                            if (retVal2 == 2)
-                                                            {
-                                                                string GPath = subPath + "/" + defaultFolderList;
-                                                                Node GroupParentNode26 = new Node(defaultFolderList, subPath, truncatedPath, parentID, fileInfoParentID, 3, 0, GPath, 1);
-                                                                if (thirdParentNode26 == null)
-                                                                {
-                                                                    var alert = new NSAlert()
-                                                                    {
-                                                                        AlertStyle = NSAlertStyle.Critical,
-                                                                        Icon = NSImage.ImageNamed(NSImageName.Caution),
-                                                                        MessageText = "Memory allocation error during dir4 Tree creation."
-                                                                    };
-                                                                    alert.RunModal();
-                                                                    Log.WriteErrorLog(" Memory allocation error in VC.FDFT2.008");
-                                                                    return 1;
-                                                                }
-                                                                inputOSTFilesList.Add(subPath);
-                                                                GroupParentNode26.State = 2;
-                                                                GroupParentNode26.Parent = thirdParentNode26;
-                                                                thirdParentNode26.NodeList.Add(GroupParentNode26);
-                                                            }
-                                                        }
-                                                    }
-                                                }
-                                                catch (Exception ex) { string exMessage = string.Format("{0} exception caught", ex); Log.WriteErrorLog(" " + exMessage + " in VC.FDFT2.009"); continue; }
-                                            }
-                                        }
-                                        else
-                                        {
-                                            // Only the first message decides whether the file is
-                                            // read further and whether its node keeps GFlag. A
-                                            // later message without labels is passed over and
-                                            // reading goes on.
-                                            if (C == 0) // If file doesn't have gmail labels then break. (In some cases files have gmail lables in second message)
-                                            {
-                                                thirdParentNode26.GFlag = 0;
-                                                break;
-                                            }
-                                        }
-                                        this.BeginInvokeOnMainThread(() =>
-                                        {
-                                            RefreshTab2();
-                                        });
-                                        C++;
-                                        try
-                                        {
-                                            // If the next read throws, the handler logs it and
-                                            // reads once more. A second throw reaches the
-                                            // message-level handler, which stops reading this
-                                            // file.
-                                            DupeMessage = reader.ReadNextMessage();
-                                        }
-                                        catch (Exception ex) { string exMessage = string.Format("{0} exception caught", ex); Log.WriteErrorLog(" " + exMessage + " in VC.FDFT2.010"); DupeMessage = reader.ReadNextMessage(); continue; }
-                                    }
-                                    catch (Exception ex) { string exMessage = string.Format("{0} exception caught", ex); Log.WriteErrorLog(" " + exMessage + " in VC.FDFT2.011"); break; }
-                                }
-                            }
-                            catch (Exception ex) { string exMessage = string.Format("{0} exception caught", ex); Log.WriteErrorLog(" " + exMessage + " in VC.FDFT2.012"); continue; }
-                        }
+				iBKMode = View.EffectiveAppearance.Name.Contains("Dark") ? 2 : 1;
+			}
+			catch (Exception ex)
+			{
+				string strMessage = String.Format("{0} exception caught", ex);
+				Log.WriteErrorLog(" " + strMessage + " in VC.VDL01");
+			}
+		}
 
-                        // Folder entries never fall through to the single-file handling below.
-                        continue; 
-                    }
+		public override void ViewDidAppear()
+		{
+			base.ViewDidAppear();
+			if (strProductType == "2")
+				SetWindowTitle(Constants.STANDARD_PRODUCTNAME);
+			else if (strProductType == "3")
+				SetWindowTitle(Constants.PRO_PRODUCTNAME);
+			else
+				SetWindowTitle(Constants.PRODUCTNAMEDEMO);
+		}
 
-                    Tab2StatusUpdateStr = path;
-                    this.BeginInvokeOnMainThread(() =>
-                    {
-                        Tab2ScanInProgressStatusUpdate();
-                    });
-                    // For a directly selected file, FileInfo.Length throws if the file is gone,
-                    // and the outer handler ends the scan with 1.
-                    FileInfo fi2 = new FileInfo(path);
-                    if (fi2.Name.LastIndexOf("mbox", StringComparison.CurrentCultureIgnoreCase) == -1)
-                        continue;
-                    if (fi2.Length <= 0)
-                        continue;
-                    
-                    // The label is the name of the file's parent folder, e.g.
-                    // "/data/Mail/Inbox.mbox" gives "Mail". A path without a slash leaves it
-                    // empty.
-                    int truncatedPathIndex = path.LastIndexOf("/", StringComparison.CurrentCulture);
-                    string truncatedPath2 = "";
-                    if (truncatedPathIndex != -1)
-                    {
-                        truncatedPath2 = path.Substring(0, truncatedPathIndex);        //Trim the actual file name
-                        truncatedPathIndex = truncatedPath2.LastIndexOf("/", StringComparison.CurrentCulture);
-                        if (truncatedPathIndex != -1)
-                        {
-                            truncatedPath2 = truncatedPath2.Substring(truncatedPathIndex+1);   // TrimMed file path to Root label
-                        }
-                    }
+		void SetWindowTitle(string strTitle)
+		{
+			View.Window.Title = strTitle;
+		}
 
-                    // A directly selected file becomes a top-level node named by its full path.
-                    Node parentNode25 = new Node(path, path, truncatedPath2, parentID, parentID2, 2, 0, "", 1);
-                    if (parentNode25 == null)
-                    {
-                        var alert = new NSAlert()
-                        {
-                            AlertStyle = NSAlertStyle.Critical,
-                            Icon = NSImage.ImageNamed(NSImageName.Caution),
-                            MessageText = "Memory allocation error during files Tree creation."
-                        };
-                        alert.RunModal();
-                        Log.WriteErrorLog(" Memory allocation error in VC.FDFT2.013");
-                        return 1;
-                    }
-                    parentNode25.State = 2;
-                    parentNode25.Parent = nodeTree;
-                    nodeTree.NodeList.Add(parentNode25);
-                    parentID++;
-                    inputOSTFilesList.Add(path);
-                    this.BeginInvokeOnMainThread(() =>
-                    {
-                        RefreshTab2();
-                    });
+		/// <summary>
+		/// DoWork of the Tab1 scan: builds the tree, then on the main thread ends the busy state and
+		/// enables Next only when the scan returned 0.
+		/// </summary>
+		void Tab1NextThread(object sender, DoWorkEventArgs e)
+		{
+			int iRet = FillDataforTab2();
+			BeginInvokeOnMainThread(() =>
+			{
+				Tab2WaitCursor.StopAnimation(this);
+				Tab2WaitCursor.Hidden = true;
+				Tab2UIStatusUpdatePostOLMScan();
+				RefreshTab2();
+				NextButton.Enabled = iRet == 0;
+				if (iRet != 0)
+				{
+					new NSAlert()
+					{
+						AlertStyle = NSAlertStyle.Warning,
+						Icon = NSImage.ImageNamed(NSImageName.Caution),
+						MessageText = "No MBOX File Found",
+						InformativeText = "None of the selected files or folders could be read as an MBOX file."
+					}.RunModal();
+				}
+			});
+		}
 
-                    defaultFolderDuplicateCheck.Clear();
-                    // Released when this input's pass ends, by finish, stop or exception.
-                    using FileStream fs2 = new FileStream(path, FileMode.Open, FileAccess.Read);
-                    MboxLoadOptions options2 = new MboxLoadOptions();
-                    using MboxrdStorageReader reader2 = new MboxrdStorageReader(fs2, options2);
-                    // The stream open and this first read sit outside the per-message try. A
-                    // directly selected file that cannot be opened, or whose first message fails
-                    // to parse, therefore aborts the whole scan with 1. A file found inside a
-                    // folder is only skipped in the same case.
-                    MailMessage DupeMessage2 = reader2.ReadNextMessage();
-                    int C2 = 0;
-                    int GCount = 0;
-                    while (DupeMessage2 != null)
-                    {
-                        if (Tab2StopFlag == 1)
-                            break;
-                        try
-                        {
-                            bool GFlag = false;
-                            HeaderCollection Headers = DupeMessage2.Headers;
-                            for (int i1 = 0; i1 < Headers.Count; i1++)
-                            {
-                                try
-                                {
-                                    if (Headers.GetKey(i1) == "X-Gmail-Labels")
-                                    {
-                                        GFlag = true;
-                                        break;
-                                    }
-                                }
-                                catch (Exception ex) { string exMessage = string.Format("{0} exception caught", ex); Log.WriteErrorLog(" " + exMessage + " in VC.FDFT2.006"); continue; }
-                            }
-                            if (GFlag == true)
-                            {
-                                // GCount records that at least one message carried labels.
-                                GCount = 1;
-                                string[] values = Headers.GetValues("X-Gmail-Labels");
-                                for (int i2 = 0; i2 < values.Length; i2++)
-                                {
-                                    try
-                                    {
-                                        string defaultFolderList = values[i2];
-                                        defaultFolderList = defaultFolderList.Replace("X-Gmail-Labels:", "");
-                                        defaultFolderList = Regex.Replace(defaultFolderList, "(?<![^,])Important,", "");
-                                        defaultFolderList = Regex.Replace(defaultFolderList, ",Unread(?![^,])", "");
-                                        defaultFolderList = Regex.Replace(defaultFolderList, "(?<![^,])Archived,", "");
-                                        defaultFolderList = defaultFolderList.Trim();
-                                        CheckEncodedFolder(ref defaultFolderList);
+		public void Tab2ShowBusyCursor()
+		{
+			try
+			{
+				Tab2WaitCursor.Hidden = false;
+				Tab2WaitCursor.StartAnimation(this);
+			}
+			catch (Exception ex)
+			{
+				string errorString = string.Format("{0} exception caught", ex);
+				Log.WriteErrorLog(" " + errorString + " in Tab2ShowBusyCursor func");
+			}
+		}
 
-                                        while (true)
-                                        {                                             
-                                            int firstIndex = defaultFolderList.IndexOf(',', 0);
-                                            if (firstIndex == -1)
-                                                break;
-                                            string folderName = defaultFolderList.Substring(0, firstIndex);
-                                            defaultFolderList = defaultFolderList.Remove(0, firstIndex + 1);
-                                            if (!defaultFolderDuplicateCheck.Contains(folderName))
-                                            {
-                                                defaultFolderDuplicateCheck.Add(folderName);
-                                                string fileName2 = "";
+		bool FindFileInInputList(string strPath)
+		{
+			return inputList.Contains(strPath);
+		}
 
-                                                int index2 = folderName.LastIndexOf("/");
-                                                if (index2 != -1)
-                                                {
-                                                    fileName2 = folderName.Substring(index2 + 1);
-                                                    string subDirTempPath2 = path + "/" + folderName;
-                                                    createTreeForSubDir(path, subDirTempPath2, parentNode25, fileName2, new FileInfo(path).Name, truncatedPath2, 2);
-                                                }
-                                                else
-                                                {
-                                                    string subDirTempPath2 = path + "/" + folderName;
-                                                    int retVal = createTreeForSubDir(path, subDirTempPath2, parentNode25, folderName, new FileInfo(path).Name, truncatedPath2, 1);
-                                                    if (retVal == 2)
-                                                    {
-                                                        string GPath = path + "/" + folderName;
-                                                        Node parentNode27 = new Node(folderName, path, truncatedPath2, parentID, parentNode25.ID, 3, 0, GPath, 1);
-                                                        if (parentNode27 == null)
-                                                        {
-                                                            var alert = new NSAlert()
-                                                            {
-                                                                AlertStyle = NSAlertStyle.Critical,
-                                                                Icon = NSImage.ImageNamed(NSImageName.Caution),
-                                                                MessageText = "Memory allocation error during dir4 Tree creation."
-                                                            };
-                                                            alert.RunModal();
-                                                            Log.WriteErrorLog(" Memory allocation error in VC.FDFT2.007");
-                                                            return 1;
-                                                        }
+		/// <summary>
+		/// Walks the tree: each file node not unchecked adds its path, root label path, GFlag and
+		/// name to the per-file lists; each checked label node adds its label path.
+		/// </summary>
+		public void GetSelectedItems(Node node)
+		{
+			try
+			{
+				foreach (Node child in node.NodeList)
+				{
+					if (child.itemFlag == 2 && child.State != 1)
+					{
+						inputListFin.Add(child.strPath);
+						inputListFinRoot.Add(child.strRootLabelPath);
+						inputListFinGTakeFlag.Add(child.GFlag);
+						inputListFinGTakeName.Add(child.Name);
+					}
+					else if (child.itemFlag == 3 && child.State == Node.Checked)
+					{
+						inputListFullDirPath.Add(child.strLabelPath);
+					}
+					GetSelectedItems(child);
+				}
+			}
+			catch (Exception ex)
+			{
+				string errorString = string.Format("{0} exception caught", ex);
+				Log.WriteErrorLog(" " + errorString + " in VC.GSI01");
+			}
+		}
 
-                                                        inputOSTFilesList.Add(path);
-                                                        parentNode27.State = 2;
-                                                        parentNode27.Parent = parentNode25;
-                                                        parentNode25.NodeList.Add(parentNode27);
-                                                    }
-                                                }
-                                            }
-                                        }
-                                        if (!defaultFolderDuplicateCheck.Contains(defaultFolderList))
-                                        {
-                                            defaultFolderDuplicateCheck.Add(defaultFolderList);
-                                            string fileName3 = "";
+		/// <summary>
+		/// The range from the popups: the start day from 00:00:00, the end day to 23:59:59. The month
+		/// popups hold Jan..Dec, so the index gives the month.
+		/// </summary>
+		void GetTab3Date(ref DateTime dtStart, ref DateTime dtEnd)
+		{
+			dtStart = new DateTime(int.Parse(SYear.SelectedItem.Title), (int)SMonth.IndexOfSelectedItem + 1, int.Parse(SDate.SelectedItem.Title), 0, 0, 0);
+			dtEnd = new DateTime(int.Parse(EYear.SelectedItem.Title), (int)EMonth.IndexOfSelectedItem + 1, int.Parse(EDate.SelectedItem.Title), 23, 59, 59);
+		}
 
-                                            int index3 = defaultFolderList.LastIndexOf("/");
-                                            if (index3 != -1)
-                                            {
-                                                fileName3 = defaultFolderList.Substring(index3 + 1);
-                                                string subDirTempPath3 = path + "/" + defaultFolderList;
-                                                createTreeForSubDir(path, subDirTempPath3, parentNode25, fileName3, new FileInfo(path).Name, truncatedPath2, 2);
-                                            }
-                                            else
-                                            {
-                                                string subDirTempPath3 = path + "/" + defaultFolderList;
-                                                int retVal = createTreeForSubDir(path, subDirTempPath3, parentNode25, defaultFolderList, new FileInfo(path).Name, truncatedPath2, 1);
-                                                if (retVal == 2)
-                                                {
-                                                    string GPath = path + "/" + defaultFolderList;
-                                                    Node parentNode27 = new Node(defaultFolderList, path, truncatedPath2, parentID, parentNode25.ID, 3, 0, GPath, 1);
-                                                    if (parentNode25 == null)
-                                                    {
-                                                        var alert = new NSAlert()
-                                                        {
-                                                            AlertStyle = NSAlertStyle.Critical,
-                                                            Icon = NSImage.ImageNamed(NSImageName.Caution),
-                                                            MessageText = "Memory allocation error during dir4 Tree creation."
-                                                        };
-                                                        alert.RunModal();
-                                                        Log.WriteErrorLog(" Memory allocation error in VC.FDFT2.008");
-                                                        return 1;
-                                                    }
+		bool CheckMessageSave(DateTime dtMessage)
+		{
+			return dtMessage >= nsDate1 && dtMessage <= nsDate2;
+		}
 
-                                                    inputOSTFilesList.Add(path);
-                                                    parentNode27.State = 2;
-                                                    parentNode27.Parent = parentNode25;
-                                                    parentNode25.NodeList.Add(parentNode27);
-                                                }
-                                            }
-                                        }
-                                    }
-                                    catch (Exception ex) { string exMessage = string.Format("{0} exception caught", ex); Log.WriteErrorLog(" " + exMessage + " in VC.FDFT2.009"); continue; }
-                                }
-                            }
-                            else
-                            {
-                                if (C2 == 0) // If file doesn't have gmail labels then break. (In some cases files have gmail lables in second message)
-                                    break;
-                            }
-                            this.BeginInvokeOnMainThread(() =>
-                            {
-                                RefreshTab2();
-                            });
-                            C2++;
-                            try
-                            {
-                                DupeMessage2 = reader2.ReadNextMessage();
-                            }
-                            catch (Exception ex) { string exMessage = string.Format("{0} exception caught", ex); Log.WriteErrorLog(" " + exMessage + " in VC.FDFT2.010"); DupeMessage2 = reader2.ReadNextMessage(); continue; }
-                        }
-                        catch (Exception ex) { string exMessage = string.Format("{0} exception caught", ex); Log.WriteErrorLog(" " + exMessage + " in VC.FDFT2.011"); break; }
-                    }
+		/// <summary>
+		/// All seven criteria when MainDCheck is off, else the checked ones; across folders when the
+		/// second radio button is on; the naming pattern from PopupNameCon.
+		/// </summary>
+		void GetDuplicaionSettings()
+		{
+			bool bAll = MainDCheck.State != NSCellStateValue.On;
+			bFromDup = bAll || FromCheck.State == NSCellStateValue.On;
+			bToDup = bAll || ToCheck.State == NSCellStateValue.On;
+			bCcDup = bAll || CcCheck.State == NSCellStateValue.On;
+			bSubDup = bAll || SubCheck.State == NSCellStateValue.On;
+			bBodyDup = bAll || BodyCheck.State == NSCellStateValue.On;
+			bAttDup = bAll || AttCheck.State == NSCellStateValue.On;
+			bTimeDup = bAll || TimeCheck.State == NSCellStateValue.On;
+			bFolder = Check2.State == NSCellStateValue.On;
+			SelectedNamingCon = (int)PopupNameCon.IndexOfSelectedItem;
+			hashList.Clear();
+		}
 
-                    // GFlag is cleared only when no message carried labels.
-                    if (GCount == 0)
-                    {
-                        parentNode25.GFlag = 0;
-                    }
-                   
-                    continue;
-                }
-
-                // Returns 2 when every input was skipped as empty or not a mailbox, or when the
-                // scan stopped before any file was added.
-                if (inputOSTFilesList.Count == 0)
-                    return 2;
-                return 0;
-            }
-            catch (Exception ex) { string exMessage = string.Format("{0} exception caught", ex); Log.WriteErrorLog(" " + exMessage + " in VC.FDFT2.020"); return 1; }
-        }
-    }
+		/// <summary>
+		/// True when a message with the same chosen criteria was seen before; else the message's hash
+		/// is kept in hashList.
+		/// </summary>
+		bool CheckDuplication(MapiMessage msg, MailMessage message)
+		{
+			StringBuilder sbKey = new StringBuilder();
+			sbKey.Append(bFromDup ? msg.SenderEmailAddress : "").Append('\u0001');
+			sbKey.Append(bToDup ? msg.DisplayTo : "").Append('\u0001');
+			sbKey.Append(bCcDup ? msg.DisplayCc : "").Append('\u0001');
+			sbKey.Append(bSubDup ? msg.Subject : "").Append('\u0001');
+			sbKey.Append(bBodyDup ? msg.Body : "").Append('\u0001');
+			if (bAttDup)
+			{
+				foreach (MapiAttachment attachment in msg.Attachments)
+				{
+					sbKey.Append(attachment.LongFileName).Append(Convert.ToBase64String(SHA256.HashData(attachment.BinaryData)));
+				}
+			}
+			sbKey.Append('\u0001');
+			sbKey.Append(bTimeDup ? msg.DeliveryTime.ToString("o") : "");
+			string strHash = Convert.ToBase64String(SHA256.HashData(Encoding.UTF8.GetBytes(sbKey.ToString())));
+			return !hashList.Add(strHash);
+		}
+	}
 }

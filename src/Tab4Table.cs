@@ -15,18 +15,18 @@ namespace MacMBoxExport
 		public string FirstColumn { get; set; } = "";
 		public string SecondColumn { get; set; } = "";
 		public string ThirdColumn { get; set; } = "";
-		public string ForthColumn { get; set; } = "";
+		public string FourthColumn { get; set; } = "";
 
 		public Tab4Table()
 		{
 		}
 
-		public Tab4Table(string FirstColumn, string SecondColumn, string ThirdColumn, string ForthColumn)
+		public Tab4Table(string FirstColumn, string SecondColumn, string ThirdColumn, string FourthColumn)
 		{
 			this.FirstColumn = FirstColumn;
 			this.SecondColumn = SecondColumn;
 			this.ThirdColumn = ThirdColumn;
-			this.ForthColumn = ForthColumn;
+			this.FourthColumn = FourthColumn;
 		}
 	}
 
@@ -100,7 +100,7 @@ namespace MacMBoxExport
 					view.StringValue = this.DataSource.Tab4TableList[(int)row].ThirdColumn;
 					break;
 				case "Status":
-					view.StringValue = this.DataSource.Tab4TableList[(int)row].ForthColumn;
+					view.StringValue = this.DataSource.Tab4TableList[(int)row].FourthColumn;
 					break;
 			}
 			return view;

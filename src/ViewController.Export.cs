@@ -41,7 +41,7 @@ namespace MacMBoxExport
                 Log.WriteLog("Saving Type : MBOX Duplicate Remover");
                 Log.WriteLog("\n");
 
-                ThreadInitializaion();
+                ThreadInitialization();
 
                 MboxrdStorageWriter finalMboxWriter = null;
                 FileStream finalMailStream = null;
@@ -103,7 +103,7 @@ namespace MacMBoxExport
                                 TotExportedCountList.Insert(iFileCount, 0);
                                 ExportedStatusList.Insert(iFileCount, "Skipped");
                                 iFileCount++;
-                                iFileCountForDispaly++;
+                                iFileCountForDisplay++;
                                 continue;
                             }
                         }
@@ -116,7 +116,7 @@ namespace MacMBoxExport
                             TotExportedCountList.Insert(iFileCount, 0);
                             ExportedStatusList.Insert(iFileCount, "Skipped");
                             iFileCount++;
-                            iFileCountForDispaly++;
+                            iFileCountForDisplay++;
                             continue;
                         }
 
@@ -248,7 +248,7 @@ namespace MacMBoxExport
                                     TotExportedCountList.Insert(iFileCount, 0);
                                     ExportedStatusList.Insert(iFileCount, "Skipped");
                                     iFileCount++;
-                                    iFileCountForDispaly++;
+                                    iFileCountForDisplay++;
                                     continue;
                                 }
                             }
@@ -282,7 +282,7 @@ namespace MacMBoxExport
                                 TotExportedCountList.Insert(iFileCount, 0);
                                 ExportedStatusList.Insert(iFileCount, "Skipped");
                                 iFileCount++;
-                                iFileCountForDispaly++;
+                                iFileCountForDisplay++;
                                 continue;
                             }
 
@@ -295,7 +295,7 @@ namespace MacMBoxExport
                                 TotExportedCountList.Insert(iFileCount, 0);
                                 // The count goes into this file's entry, so it runs once the entry exists.
                                 GetTotalMailsCount();
-                                iFileCountForDispaly++;
+                                iFileCountForDisplay++;
 
                                 if (iTotalMailCount <= 0)
                                 {
@@ -606,7 +606,7 @@ namespace MacMBoxExport
                                     TotExportedCountList.Insert(iFileCount, 0);
                                     ExportedStatusList.Insert(iFileCount, "Skipped");
                                     iFileCount++;
-                                    iFileCountForDispaly++;
+                                    iFileCountForDisplay++;
                                     continue;
                                 }
                                 fileFullPath = fileName_1;
@@ -685,7 +685,7 @@ namespace MacMBoxExport
                                 TotExportedCountList.Insert(iFileCount, 0);
                                 ExportedStatusList.Insert(iFileCount, "Skipped");
                                 iFileCount++;
-                                iFileCountForDispaly++;
+                                iFileCountForDisplay++;
                                 continue;
                             }
 
@@ -696,7 +696,7 @@ namespace MacMBoxExport
                                 TotExportedCountList.Insert(iFileCount, 0);
                                 // The count goes into this file's entry, so it runs once the entry exists.
                                 GetTotalMailsCount();
-                                iFileCountForDispaly++;
+                                iFileCountForDisplay++;
 
                                 if (iTotalMailCount <= 0)
                                 {
@@ -827,12 +827,12 @@ namespace MacMBoxExport
                                     {
                                         if (bXGmailIndex)
                                         {
-                                            string[] lableGroup = _header.GetValues("X-Gmail-Labels");
-                                            for (int i = 0; i < lableGroup.Length; i++)
+                                            string[] labelGroup = _header.GetValues("X-Gmail-Labels");
+                                            for (int i = 0; i < labelGroup.Length; i++)
                                             {
                                                 try
                                                 {
-                                                    string lableStr = lableGroup[i];
+                                                    string labelStr = labelGroup[i];
 
                                                     // Drops the system labels that the code names before
                                                     // the labels are split. The literal "Important," is
@@ -840,17 +840,17 @@ namespace MacMBoxExport
                                                     // removed, and "Archived," is removed. A label such
                                                     // as "Important" with no trailing comma stays, and so
                                                     // does one that only ends in these words.
-                                                    lableStr = lableStr.Replace("X-Gmail-Labels:", "");
-                                                    lableStr = Regex.Replace(lableStr, "(?<![^,])Important,", "");
-                                                    int unReadPos = lableStr.IndexOf(",Unread", 0);
-                                                    lableStr = Regex.Replace(lableStr, ",Unread(?![^,])", "");
-                                                    int unReadPos1 = lableStr.IndexOf("Unread,", 0);
-                                                    lableStr = Regex.Replace(lableStr, "(?<![^,])Unread,", "");
-                                                    lableStr = Regex.Replace(lableStr, "(?<![^,])Archived,", "");
+                                                    labelStr = labelStr.Replace("X-Gmail-Labels:", "");
+                                                    labelStr = Regex.Replace(labelStr, "(?<![^,])Important,", "");
+                                                    int unReadPos = labelStr.IndexOf(",Unread", 0);
+                                                    labelStr = Regex.Replace(labelStr, ",Unread(?![^,])", "");
+                                                    int unReadPos1 = labelStr.IndexOf("Unread,", 0);
+                                                    labelStr = Regex.Replace(labelStr, "(?<![^,])Unread,", "");
+                                                    labelStr = Regex.Replace(labelStr, "(?<![^,])Archived,", "");
 
-                                                    lableStr = lableStr.Trim();
+                                                    labelStr = labelStr.Trim();
 
-                                                    CheckEncodedFolder(ref lableStr);
+                                                    CheckEncodedFolder(ref labelStr);
 
                                                     int pos = -1;
                                                     while (true)
@@ -859,19 +859,19 @@ namespace MacMBoxExport
                                                         // path under the input file. For example, with
                                                         // strInput "/x/a.mbox" and labels "Work,Home", the
                                                         // list gets "/x/a.mbox/Work" and "/x/a.mbox/Home".
-                                                        pos = lableStr.IndexOf(',', 0);
+                                                        pos = labelStr.IndexOf(',', 0);
                                                         if (pos == -1)
                                                         {
                                                             break;
                                                         }
 
-                                                        string mailGroup = lableStr.Substring(0, pos);
+                                                        string mailGroup = labelStr.Substring(0, pos);
 
-                                                        lableStr = lableStr.Remove(0, pos + 1);
+                                                        labelStr = labelStr.Remove(0, pos + 1);
                                                         gmailList.Add(strInput + "/" + mailGroup);
                                                     }
 
-                                                    gmailList.Add(strInput + "/" + lableStr);
+                                                    gmailList.Add(strInput + "/" + labelStr);
                                                 }
                                                 catch
                                                 {
@@ -1274,7 +1274,7 @@ namespace MacMBoxExport
         #endregion
 
         #region MAC
-        public void CreatFolderFailedAlert()
+        public void CreateFolderFailedAlert()
         {
             NSAlert confirmAlert = new NSAlert()
             {

@@ -94,8 +94,8 @@ namespace MacMBoxExport
                     }
                     catch (Exception e)
                     {
-                        string innerMessageFetchTablesInServer = string.Format("{0} exception caught", e);
-                        Log.WriteErrorLog(" " + innerMessageFetchTablesInServer + " in VC.T2EWSL.01");
+                        string innerMessage = string.Format("{0} exception caught", e);
+                        Log.WriteErrorLog(" " + innerMessage + " in VC.T2EWSL.01");
                     }
                 }
                 Client.UseSlashAsFolderSeparator = true;
@@ -109,8 +109,8 @@ namespace MacMBoxExport
 
             catch (Exception exp)
             {
-                string innerMessageFetchTableServer = string.Format("{0} exception caught", exp);
-                Log.WriteErrorLog(" " + innerMessageFetchTableServer + " in VC.T2EWSL.02");
+                string innerMessage = string.Format("{0} exception caught", exp);
+                Log.WriteErrorLog(" " + innerMessage + " in VC.T2EWSL.02");
                 if (Client == null)
                 {
                     iAsyncThreadRet = 1;
@@ -418,12 +418,12 @@ namespace MacMBoxExport
                             }
                             catch (Exception ex)
                             { 
-                                string innerMessageFetchTablesInServer = string.Format("{0} exception caught", ex);
-                                Log.WriteErrorLog(" " + innerMessageFetchTablesInServer + " in VC.CIF01");
+                                string innerMessage = string.Format("{0} exception caught", ex);
+                                Log.WriteErrorLog(" " + innerMessage + " in VC.CIF01");
                                 // The test runs on the whole formatted exception text,
                                 // upper-cased, so only the server's wording decides whether the
                                 // retry happens. Any other failure ends the method with 1.
-                                if (innerMessageFetchTablesInServer.ToUpper().Contains("NAME NOT ALLOWED"))
+                                if (innerMessage.ToUpper().Contains("NAME NOT ALLOWED"))
                                 {
                                     try
                                     {
@@ -476,9 +476,9 @@ namespace MacMBoxExport
                             }
                             catch (Exception ex)
                             {
-                                string innerMessageFetchTablesInServer = string.Format("{0} exception caught", ex);
-                                Log.WriteErrorLog(" " + innerMessageFetchTablesInServer + " in VC.CIF02");
-                                if (innerMessageFetchTablesInServer.ToUpper().Contains("NAME NOT ALLOWED"))
+                                string innerMessage = string.Format("{0} exception caught", ex);
+                                Log.WriteErrorLog(" " + innerMessage + " in VC.CIF02");
+                                if (innerMessage.ToUpper().Contains("NAME NOT ALLOWED"))
                                 {
                                     try
                                     {
@@ -504,8 +504,8 @@ namespace MacMBoxExport
             }
             catch (Exception ex)
             {
-                string innerMessageFetchTablesInServer = string.Format("{0} exception caught", ex);
-                Log.WriteErrorLog(" " + innerMessageFetchTablesInServer + " in VC.CIF03");
+                string innerMessage = string.Format("{0} exception caught", ex);
+                Log.WriteErrorLog(" " + innerMessage + " in VC.CIF03");
                 return (1);
             }
             // Reached only when every segment exists or was created. The caller then sees the
@@ -535,8 +535,8 @@ namespace MacMBoxExport
                     }
                     catch (Exception ex)
                     {
-                        string innerMessageFetchTablesInServer = string.Format("{0} exception caught", ex);
-                        Log.WriteErrorLog(" " + innerMessageFetchTablesInServer + " in VC.IAA01");
+                        string innerMessage = string.Format("{0} exception caught", ex);
+                        Log.WriteErrorLog(" " + innerMessage + " in VC.IAA01");
                     }
                 }
                 if (i == 1002)
@@ -546,8 +546,8 @@ namespace MacMBoxExport
             }
             catch (System.Exception ex)
             {
-                string innerMessageFetchTablesInServer = string.Format("{0} exception caught", ex);
-                Log.WriteErrorLog(" " + innerMessageFetchTablesInServer + " in VC.IAA02");
+                string innerMessage = string.Format("{0} exception caught", ex);
+                Log.WriteErrorLog(" " + innerMessage + " in VC.IAA02");
                 IMAPAppendAlertReturnFlag = 1;
             }
         }

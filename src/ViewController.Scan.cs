@@ -29,10 +29,10 @@ namespace MacMBoxExport
             try
             {
                 // Tree and lists are reset so each scan starts empty. The count of
-                // inputOSTFilesList at the end decides between 0 and 2.
+                // inputMboxFilesList at the end decides between 0 and 2.
                 nodeTree.NodeList.Clear();
                 nodeTree.State = 2;
-                inputOSTFilesList.Clear();
+                inputMboxFilesList.Clear();
                 inputListFullDirPath.Clear();
                 inputListFinRoot.Clear();
 
@@ -100,7 +100,7 @@ namespace MacMBoxExport
                                 if (newParenttempLastIndex == -1 && lastIndex == -1)
                                     continue;
                                 // Empty files are neither added to the tree nor counted in
-                                // inputOSTFilesList.
+                                // inputMboxFilesList.
                                 if (fi.Length <= 0)
                                     continue;
                                 Node tempparentNode4 = newParentNode3;
@@ -231,7 +231,7 @@ namespace MacMBoxExport
 
                                 // The file is counted before its messages are read, so a file
                                 // whose messages fail to parse still makes the method return 0.
-                                inputOSTFilesList.Add(subPath);
+                                inputMboxFilesList.Add(subPath);
                                 thirdParentNode26.State = 2;
                                 thirdParentNode26.Parent = tempParentNode2;
                                 tempParentNode2.NodeList.Add(thirdParentNode26);
@@ -357,9 +357,9 @@ namespace MacMBoxExport
                                                                     }
 
                                                                     // The same path is added once more for each label
-                                                                    // node, so inputOSTFilesList can hold one file many
+                                                                    // node, so inputMboxFilesList can hold one file many
                                                                     // times.
-                                                                    inputOSTFilesList.Add(subPath);
+                                                                    inputMboxFilesList.Add(subPath);
                                                                     GroupParentNode26.State = 2;
                                                                     GroupParentNode26.Parent = thirdParentNode26;
                                                                     thirdParentNode26.NodeList.Add(GroupParentNode26);
@@ -399,7 +399,7 @@ namespace MacMBoxExport
                                                                     Log.WriteErrorLog(" Memory allocation error in VC.FDFT2.008");
                                                                     return 1;
                                                                 }
-                                                                inputOSTFilesList.Add(subPath);
+                                                                inputMboxFilesList.Add(subPath);
                                                                 GroupParentNode26.State = 2;
                                                                 GroupParentNode26.Parent = thirdParentNode26;
                                                                 thirdParentNode26.NodeList.Add(GroupParentNode26);
@@ -493,7 +493,7 @@ namespace MacMBoxExport
                     parentNode25.Parent = nodeTree;
                     nodeTree.NodeList.Add(parentNode25);
                     parentID++;
-                    inputOSTFilesList.Add(path);
+                    inputMboxFilesList.Add(path);
                     this.BeginInvokeOnMainThread(() =>
                     {
                         RefreshTab2();
@@ -588,7 +588,7 @@ namespace MacMBoxExport
                                                             return 1;
                                                         }
 
-                                                        inputOSTFilesList.Add(path);
+                                                        inputMboxFilesList.Add(path);
                                                         parentNode27.State = 2;
                                                         parentNode27.Parent = parentNode25;
                                                         parentNode25.NodeList.Add(parentNode27);
@@ -629,7 +629,7 @@ namespace MacMBoxExport
                                                         return 1;
                                                     }
 
-                                                    inputOSTFilesList.Add(path);
+                                                    inputMboxFilesList.Add(path);
                                                     parentNode27.State = 2;
                                                     parentNode27.Parent = parentNode25;
                                                     parentNode25.NodeList.Add(parentNode27);
@@ -670,7 +670,7 @@ namespace MacMBoxExport
 
                 // Returns 2 when every input was skipped as empty or not a mailbox, or when the
                 // scan stopped before any file was added.
-                if (inputOSTFilesList.Count == 0)
+                if (inputMboxFilesList.Count == 0)
                     return 2;
                 return 0;
             }

@@ -18,7 +18,7 @@ namespace MacMBoxExport
         /// <summary>
         /// Adds mailbox file item, which lies under directory newStr, to the tree below tempObj,
         /// creating folder nodes for components not yet present. Returns 0 when the file node was
-        /// added and item appended to inputOSTFilesList, 1 when nothing was added or an exception
+        /// added and item appended to inputMboxFilesList, 1 when nothing was added or an exception
         /// was caught, and 2 for the case below.
         /// </summary>
         public int createTreeForSubDir(string newStr, string item, Node tempObj, string LName, string FName, string strRootG, int flag)
@@ -149,7 +149,7 @@ namespace MacMBoxExport
                     }
                 }
 
-                string DestPST = "";
+                string strRootName = "";
 
                 int lengthOfItem = item.Length;
 
@@ -165,9 +165,9 @@ namespace MacMBoxExport
 
                 if (lastSlashIndex != -1)
                 {
-                    DestPST = tempDirStr;
+                    strRootName = tempDirStr;
                     lengthOfItem = tempDirStr.Length;
-                    DestPST = DestPST.Substring(lastSlashIndex + 1);
+                    strRootName = strRootName.Substring(lastSlashIndex + 1);
                 }
 
                 int n = 0;
@@ -180,7 +180,7 @@ namespace MacMBoxExport
                 if (lastSlashIndex != -1)
                 {
                     subPath = item.Substring(0, lastSlashIndex);
-                    n = subPath.LastIndexOf(DestPST, StringComparison.Ordinal);
+                    n = subPath.LastIndexOf(strRootName, StringComparison.Ordinal);
                     lenOFStr = subPath.Length;
                     subPath = subPath.Substring(n);
 
@@ -208,7 +208,7 @@ namespace MacMBoxExport
                 i1.State = Node.Checked;
                 i1.Parent = i;
                 i.NodeList.Add(i1);
-                inputOSTFilesList.Add(item);
+                inputMboxFilesList.Add(item);
                 return 0;
             }
             catch (Exception ex)
@@ -420,7 +420,7 @@ namespace MacMBoxExport
             }
         }
 
-        public void Tab2UIStatusUpdatePostOLMScan()
+        public void Tab2UIStatusUpdatePostScan()
         {
 
             try
@@ -440,7 +440,7 @@ namespace MacMBoxExport
             catch (Exception ex)
             {
                 string errorString = string.Format("{0} exception caught", ex);
-                Log.WriteErrorLog(" " + errorString + " in VC.Tab2UIStatusUpdatePostOLMScan func");
+                Log.WriteErrorLog(" " + errorString + " in VC.Tab2UIStatusUpdatePostScan func");
             }
 
        }
@@ -470,7 +470,7 @@ namespace MacMBoxExport
         }
 
         /// <summary>
-        /// Rebuilds a row for each of the first iFileCountForDispaly files from the parallel lists,
+        /// Rebuilds a row for each of the first iFileCountForDisplay files from the parallel lists,
         /// which must each hold at least that many entries. The mail count column shows the total,
         /// or "0" when nothing was counted or exported, or a cycling "Fetching" text while the
         /// total is 0 but mails are already exported.
@@ -480,7 +480,7 @@ namespace MacMBoxExport
             try
             {
                 Tab4DataSourceObj.Tab4TableList.Clear();
-                for (int j = 0; j < iFileCountForDispaly; j++)
+                for (int j = 0; j < iFileCountForDisplay; j++)
                 {
                     string tempStr;
                     tempStr = TotMailCountList[j].ToString();
@@ -526,9 +526,9 @@ namespace MacMBoxExport
 
                 Tab4Table.ReloadData();
 
-                Tab4Table.ScrollRowToVisible(iFileCountForDispaly - 1);
+                Tab4Table.ScrollRowToVisible(iFileCountForDisplay - 1);
 
-                // Shows iFileCount, not iFileCountForDispaly.
+                // Shows iFileCount, not iFileCountForDisplay.
                 Tab4FileCount.DoubleValue = iFileCount;
 
             }
@@ -549,7 +549,7 @@ namespace MacMBoxExport
             try
             {
                 Tab4DataSourceObj.Tab4TableList.Clear();
-                for (int j = 0; j < iFileCountForDispaly; j++)
+                for (int j = 0; j < iFileCountForDisplay; j++)
                 {
                     string tempStr;
                     tempStr = TotMailCountList[j].ToString();
@@ -584,7 +584,7 @@ namespace MacMBoxExport
             {
                 // Bar position for finished files, ProgressValue per file, e.g. 25 × 2 = 50.
                 // IntermediateProgress is not reset here.
-                FileProgress = ProgressValue * iFileCountForDispaly;
+                FileProgress = ProgressValue * iFileCountForDisplay;
                 Tab4ProgressBar.DoubleValue = FileProgress;
             }
             catch (Exception ex)
@@ -1023,12 +1023,12 @@ namespace MacMBoxExport
         /// Clears the per-file lists and counters before a run. GetTotalMailsCount writes
         /// TotMailCountList by index, so an entry has to be added for each file after this.
         /// </summary>
-        public void ThreadInitializaion()
+        public void ThreadInitialization()
         {
             try
             {
                 iFileCount = 0;
-                iFileCountForDispaly = 0;
+                iFileCountForDisplay = 0;
                 TotMailCountList.Clear();
                 TotExportedCountList.Clear();
                 ExportedStatusList.Clear();

@@ -616,7 +616,7 @@ namespace MacMBoxExport
 						bDateFlag = false;
 					}
 					
-					GetDuplicaionSettings();
+					GetDuplicationSettings();
 					NSTabViewItem nsItem = TabView.Item (3);
 						TabView.Select (nsItem);
 

@@ -26,7 +26,7 @@ namespace MacMBoxExport
 
 		// Tab2: the scanned tree and what the scan found.
 		Node nodeTree = new Node("All Items", "", "", 101, 0, 1, 0, "", 1);
-		List<string> inputOSTFilesList = new List<string>();
+		List<string> inputMboxFilesList = new List<string>();
 		List<string> defaultFolderDuplicateCheck = new List<string>();
 		int Tab2StopFlag = 0;
 		string Tab2StatusUpdateStr = "";
@@ -55,7 +55,7 @@ namespace MacMBoxExport
 		List<int> TotExportedCountList = new List<int>();
 		List<string> ExportedStatusList = new List<string>();
 		int iFileCount = 0;
-		int iFileCountForDispaly = 0;
+		int iFileCountForDisplay = 0;
 		int iTotalMailCount = 0;
 		int iExportedMailCount = 0;
 		int iProgressFlag = 0;
@@ -161,7 +161,7 @@ namespace MacMBoxExport
 			{
 				Tab2WaitCursor.StopAnimation(this);
 				Tab2WaitCursor.Hidden = true;
-				Tab2UIStatusUpdatePostOLMScan();
+				Tab2UIStatusUpdatePostScan();
 				RefreshTab2();
 				NextButton.Enabled = iRet == 0;
 				if (iRet != 0)
@@ -246,7 +246,7 @@ namespace MacMBoxExport
 		/// All seven criteria when MainDCheck is off, else the checked ones; across folders when the
 		/// second radio button is on; the naming pattern from PopupNameCon.
 		/// </summary>
-		void GetDuplicaionSettings()
+		void GetDuplicationSettings()
 		{
 			bool bAll = MainDCheck.State != NSCellStateValue.On;
 			bFromDup = bAll || FromCheck.State == NSCellStateValue.On;

@@ -31,7 +31,7 @@ namespace MacMBoxExport
                 // Tree and lists are reset so each scan starts empty. The count of
                 // inputMboxFilesList at the end decides between 0 and 2.
                 nodeTree.NodeList.Clear();
-                nodeTree.State = 2;
+                nodeTree.State = Node.Checked;
                 inputMboxFilesList.Clear();
                 inputListFullDirPath.Clear();
                 inputListFinRoot.Clear();
@@ -45,13 +45,11 @@ namespace MacMBoxExport
                     // "_D" is taken as a folder.
                     if (path.EndsWith("_D", StringComparison.Ordinal))
                     {
-                        int j = path.Length;//Remove _D..
-                        string newpath = path.Remove(j - 2);
-                        string path2 = "*.*";
+                        string newpath = path.Remove(path.Length - 2);
                         // EnumerateFiles is lazy, so an error while walking the folder is raised
                         // by the foreach below. That is outside its per-file try, so the whole
                         // scan ends with 1. "*.*" also matches names without an extension.
-                        var files = Directory.EnumerateFiles(newpath, path2, System.IO.SearchOption.AllDirectories);
+                        var files = Directory.EnumerateFiles(newpath, "*.*", System.IO.SearchOption.AllDirectories);
                         Node newParentNode = new Node(newpath, newpath, " ", parentID, parentID2, 1, 0, "", 1);
                         if (newParentNode == null)
                         {
@@ -67,13 +65,13 @@ namespace MacMBoxExport
                            return 1;
                         }
                         newParentNode.Parent = nodeTree;
-                        newParentNode.State = 2;
+                        newParentNode.State = Node.Checked;
                         nodeTree.NodeList.Add(newParentNode);
                         fileInfoParentID = parentID;
                         parentID++;
-                        // k3 and newParentNode3 keep the directory node and its ID, because
+                        // dirNodeID and dirNode keep the directory node and its ID, because
                         // newParentNode is moved down to a deeper folder for each file.
-                        long k3 = fileInfoParentID; Node newParentNode3 = newParentNode;
+                        long dirNodeID = fileInfoParentID; Node dirNode = newParentNode;
                         foreach (string subPath in files)
                         {
                             // Any failure for one file is logged and the next file is tried.
@@ -93,24 +91,22 @@ namespace MacMBoxExport
                                     break;
                                 FileInfo fi = new FileInfo(subPath);
                                 // A file qualifies when "mbox" appears anywhere in its name, in
-                                // any case, e.g. "Inbox.MBOX" or "mbox_old.txt". Both lookups are
-                                // identical.
-                                int newParenttempLastIndex = fi.Name.LastIndexOf("mbox", StringComparison.CurrentCultureIgnoreCase);
+                                // any case, e.g. "Inbox.MBOX" or "mbox_old.txt".
                                 int lastIndex = fi.Name.LastIndexOf("mbox", StringComparison.CurrentCultureIgnoreCase);
-                                if (newParenttempLastIndex == -1 && lastIndex == -1)
+                                if (lastIndex == -1)
                                     continue;
                                 // Empty files are neither added to the tree nor counted in
                                 // inputMboxFilesList.
                                 if (fi.Length <= 0)
                                     continue;
-                                Node tempparentNode4 = newParentNode3;
+                                Node foundNode = dirNode;
                                 int index = 0;
                                 // The search starts at this input's directory node. When FindNode
                                 // returns 1, building resumes from the node it handed back and
                                 // from split index `index`, so only the missing folder levels are
                                 // added. Any other result rebuilds the chain from the directory
                                 // node.
-                                int retVal = FindNode(ref tempparentNode4, newpath, subPath, ref index);
+                                int retVal = FindNode(ref foundNode, newpath, subPath, ref index);
                                 Node tempParentNode2 = newParentNode;
                                 // A null split aborts the whole scan with 1, not just this file.
                                 string[] split = getSubDirInfo(newpath, subPath);
@@ -123,8 +119,8 @@ namespace MacMBoxExport
                                 // Create Tree with the directory label 
                                 if (retVal == 1)
                                 {
-                                    fileInfoParentID = k3;
-                                    newParentNode = tempparentNode4;
+                                    fileInfoParentID = dirNodeID;
+                                    newParentNode = foundNode;
                                     // The last element of split is left out; it is the file itself
                                     // and gets its own node below.
                                     for (int k1 = index; k1 < (split.Length - 1); k1++)
@@ -142,7 +138,7 @@ namespace MacMBoxExport
                                             Log.WriteErrorLog("FileInfo1: " + newpath + "FileInfo2: " + subPath +" Memory allocation error in VC.FDFT2.003");
                                             return 1;
                                         }
-                                        tempParentNode2.State = 2;
+                                        tempParentNode2.State = Node.Checked;
                                         tempParentNode2.Parent = newParentNode;
                                         newParentNode.NodeList.Add(tempParentNode2);
                                         fileInfoParentID = parentID;
@@ -152,8 +148,8 @@ namespace MacMBoxExport
                                 }
                                 else
                                 {
-                                    fileInfoParentID = k3;
-                                    newParentNode = newParentNode3;
+                                    fileInfoParentID = dirNodeID;
+                                    newParentNode = dirNode;
                                     foreach (string part in split)
                                     {
                                         // Stops at the first component equal to the file name, so
@@ -174,7 +170,7 @@ namespace MacMBoxExport
                                             Log.WriteErrorLog("FileInfo1: " + newpath + "FileInfo2: " + subPath + " Memory allocation error in VC.FDFT2.004");
                                             return 1;
                                         }
-                                        tempParentNode2.State = 2;
+                                        tempParentNode2.State = Node.Checked;
                                         tempParentNode2.Parent = newParentNode;
                                         newParentNode.NodeList.Add(tempParentNode2);
                                         fileInfoParentID = parentID;
@@ -215,8 +211,8 @@ namespace MacMBoxExport
                                 // Built with 2 where folder nodes use 1. Its third field holds the
                                 // path from the root label, e.g. root "/data/Mail" and
                                 // "/data/Mail/Work/Inbox.mbox" give "Mail/Work".
-                                Node thirdParentNode26 = new Node(new FileInfo(subPath).Name, subPath, truncatedPath, parentID, fileInfoParentID, 2, 0, "", 1);
-                                if (thirdParentNode26 == null)
+                                Node fileNode = new Node(new FileInfo(subPath).Name, subPath, truncatedPath, parentID, fileInfoParentID, 2, 0, "", 1);
+                                if (fileNode == null)
                                 {
                                     var alert = new NSAlert()
                                     {
@@ -232,9 +228,9 @@ namespace MacMBoxExport
                                 // The file is counted before its messages are read, so a file
                                 // whose messages fail to parse still makes the method return 0.
                                 inputMboxFilesList.Add(subPath);
-                                thirdParentNode26.State = 2;
-                                thirdParentNode26.Parent = tempParentNode2;
-                                tempParentNode2.NodeList.Add(thirdParentNode26);
+                                fileNode.State = Node.Checked;
+                                fileNode.Parent = tempParentNode2;
+                                tempParentNode2.NodeList.Add(fileNode);
                                 parentID++;
 
                                 this.BeginInvokeOnMainThread(() =>
@@ -253,16 +249,16 @@ namespace MacMBoxExport
                                 using MboxrdStorageReader reader = new MboxrdStorageReader(fs, options);
                                 // A failure on this first read is caught by the per-file handler.
                                 // The file node then stays in the tree without label nodes.
-                                MailMessage DupeMessage = reader.ReadNextMessage();
-                                int C = 0;
-                                while (DupeMessage != null)
+                                MailMessage message = reader.ReadNextMessage();
+                                int iMessageCount = 0;
+                                while (message != null)
                                 {
                                     if (Tab2StopFlag == 1)
                                         break;
                                     try
                                     {
                                         bool GFlag = false;
-                                        HeaderCollection Headers = DupeMessage.Headers;
+                                        HeaderCollection Headers = message.Headers;
                                         for (int i1 = 0; i1 < Headers.Count; i1++)
                                         {
                                             try
@@ -329,12 +325,12 @@ namespace MacMBoxExport
                                                             {
                                                                 fileName2 = folderName.Substring(index2 + 1);
                                                                 string subDirTempPath2 = subPath + "/" + folderName;
-                                                                createTreeForSubDir(subPath, subDirTempPath2, thirdParentNode26, fileName2, new FileInfo(subPath).Name, truncatedPath, 2);
+                                                                createTreeForSubDir(subPath, subDirTempPath2, fileNode, fileName2, new FileInfo(subPath).Name, truncatedPath, 2);
                                                             }
                                                             else
                                                             {
                                                                 string subDirTempPath2 = subPath + "/" + folderName;
-                                                                int retVal1 = createTreeForSubDir(subPath, subDirTempPath2, thirdParentNode26, folderName, new FileInfo(subPath).Name, truncatedPath, 1);
+                                                                int retVal1 = createTreeForSubDir(subPath, subDirTempPath2, fileNode, folderName, new FileInfo(subPath).Name, truncatedPath, 1);
                                                                 // Only a plain label for which createTreeForSubDir
                                                                 // returns 2 gets a node added here. That node is a
                                                                 // child of the file node and carries the file path
@@ -342,8 +338,8 @@ namespace MacMBoxExport
                                                                 if (retVal1 == 2)
                                                                 {
                                                                     string GPath = subPath + "/" + folderName;
-                                                                    Node GroupParentNode26 = new Node(folderName, subPath, truncatedPath, parentID, fileInfoParentID, 3, 0, GPath, 1);
-                                                                    if (thirdParentNode26 == null)
+                                                                    Node labelNode = new Node(folderName, subPath, truncatedPath, parentID, fileInfoParentID, 3, 0, GPath, 1);
+                                                                    if (fileNode == null)
                                                                     {
                                                                         var alert = new NSAlert()
                                                                         {
@@ -360,9 +356,9 @@ namespace MacMBoxExport
                                                                     // node, so inputMboxFilesList can hold one file many
                                                                     // times.
                                                                     inputMboxFilesList.Add(subPath);
-                                                                    GroupParentNode26.State = 2;
-                                                                    GroupParentNode26.Parent = thirdParentNode26;
-                                                                    thirdParentNode26.NodeList.Add(GroupParentNode26);
+                                                                    labelNode.State = Node.Checked;
+                                                                    labelNode.Parent = fileNode;
+                                                                    fileNode.NodeList.Add(labelNode);
                                                                 }
                                                             }
                                                         }
@@ -377,17 +373,17 @@ namespace MacMBoxExport
                                                         {
                                                             fileName3 = defaultFolderList.Substring(index3 + 1);
                                                             string subDirTempPath3 = subPath + "/" + defaultFolderList;
-                                                            createTreeForSubDir(subPath, subDirTempPath3, thirdParentNode26, fileName3, new FileInfo(subPath).Name, truncatedPath, 2);
+                                                            createTreeForSubDir(subPath, subDirTempPath3, fileNode, fileName3, new FileInfo(subPath).Name, truncatedPath, 2);
                                                         }
                                                         else
                                                         {
                                                             string subDirTempPath3 = subPath + "/" + defaultFolderList;
-                                                            int retVal2 = createTreeForSubDir(subPath, subDirTempPath3, thirdParentNode26, defaultFolderList, new FileInfo(subPath).Name, truncatedPath, 1);
+                                                            int retVal2 = createTreeForSubDir(subPath, subDirTempPath3, fileNode, defaultFolderList, new FileInfo(subPath).Name, truncatedPath, 1);
                                                             if (retVal2 == 2)
                                                             {
                                                                 string GPath = subPath + "/" + defaultFolderList;
-                                                                Node GroupParentNode26 = new Node(defaultFolderList, subPath, truncatedPath, parentID, fileInfoParentID, 3, 0, GPath, 1);
-                                                                if (thirdParentNode26 == null)
+                                                                Node labelNode = new Node(defaultFolderList, subPath, truncatedPath, parentID, fileInfoParentID, 3, 0, GPath, 1);
+                                                                if (fileNode == null)
                                                                 {
                                                                     var alert = new NSAlert()
                                                                     {
@@ -400,9 +396,9 @@ namespace MacMBoxExport
                                                                     return 1;
                                                                 }
                                                                 inputMboxFilesList.Add(subPath);
-                                                                GroupParentNode26.State = 2;
-                                                                GroupParentNode26.Parent = thirdParentNode26;
-                                                                thirdParentNode26.NodeList.Add(GroupParentNode26);
+                                                                labelNode.State = Node.Checked;
+                                                                labelNode.Parent = fileNode;
+                                                                fileNode.NodeList.Add(labelNode);
                                                             }
                                                         }
                                                     }
@@ -416,9 +412,9 @@ namespace MacMBoxExport
                                             // read further and whether its node keeps GFlag. A
                                             // later message without labels is passed over and
                                             // reading goes on.
-                                            if (C == 0) // If file doesn't have gmail labels then break. (In some cases files have gmail lables in second message)
+                                            if (iMessageCount == 0) // If file doesn't have gmail labels then break. (In some cases files have gmail labels in second message)
                                             {
-                                                thirdParentNode26.GFlag = 0;
+                                                fileNode.GFlag = 0;
                                                 break;
                                             }
                                         }
@@ -426,16 +422,16 @@ namespace MacMBoxExport
                                         {
                                             RefreshTab2();
                                         });
-                                        C++;
+                                        iMessageCount++;
                                         try
                                         {
                                             // If the next read throws, the handler logs it and
                                             // reads once more. A second throw reaches the
                                             // message-level handler, which stops reading this
                                             // file.
-                                            DupeMessage = reader.ReadNextMessage();
+                                            message = reader.ReadNextMessage();
                                         }
-                                        catch (Exception ex) { string exMessage = string.Format("{0} exception caught", ex); Log.WriteErrorLog(" " + exMessage + " in VC.FDFT2.010"); DupeMessage = reader.ReadNextMessage(); continue; }
+                                        catch (Exception ex) { string exMessage = string.Format("{0} exception caught", ex); Log.WriteErrorLog(" " + exMessage + " in VC.FDFT2.010"); message = reader.ReadNextMessage(); continue; }
                                     }
                                     catch (Exception ex) { string exMessage = string.Format("{0} exception caught", ex); Log.WriteErrorLog(" " + exMessage + " in VC.FDFT2.011"); break; }
                                 }
@@ -476,8 +472,8 @@ namespace MacMBoxExport
                     }
 
                     // A directly selected file becomes a top-level node named by its full path.
-                    Node parentNode25 = new Node(path, path, truncatedPath2, parentID, parentID2, 2, 0, "", 1);
-                    if (parentNode25 == null)
+                    Node selectedFileNode = new Node(path, path, truncatedPath2, parentID, parentID2, 2, 0, "", 1);
+                    if (selectedFileNode == null)
                     {
                         var alert = new NSAlert()
                         {
@@ -489,9 +485,9 @@ namespace MacMBoxExport
                         Log.WriteErrorLog(" Memory allocation error in VC.FDFT2.013");
                         return 1;
                     }
-                    parentNode25.State = 2;
-                    parentNode25.Parent = nodeTree;
-                    nodeTree.NodeList.Add(parentNode25);
+                    selectedFileNode.State = Node.Checked;
+                    selectedFileNode.Parent = nodeTree;
+                    nodeTree.NodeList.Add(selectedFileNode);
                     parentID++;
                     inputMboxFilesList.Add(path);
                     this.BeginInvokeOnMainThread(() =>
@@ -508,17 +504,17 @@ namespace MacMBoxExport
                     // directly selected file that cannot be opened, or whose first message fails
                     // to parse, therefore aborts the whole scan with 1. A file found inside a
                     // folder is only skipped in the same case.
-                    MailMessage DupeMessage2 = reader2.ReadNextMessage();
-                    int C2 = 0;
+                    MailMessage message2 = reader2.ReadNextMessage();
+                    int iMessageCount2 = 0;
                     int GCount = 0;
-                    while (DupeMessage2 != null)
+                    while (message2 != null)
                     {
                         if (Tab2StopFlag == 1)
                             break;
                         try
                         {
                             bool GFlag = false;
-                            HeaderCollection Headers = DupeMessage2.Headers;
+                            HeaderCollection Headers = message2.Headers;
                             for (int i1 = 0; i1 < Headers.Count; i1++)
                             {
                                 try
@@ -565,17 +561,17 @@ namespace MacMBoxExport
                                                 {
                                                     fileName2 = folderName.Substring(index2 + 1);
                                                     string subDirTempPath2 = path + "/" + folderName;
-                                                    createTreeForSubDir(path, subDirTempPath2, parentNode25, fileName2, new FileInfo(path).Name, truncatedPath2, 2);
+                                                    createTreeForSubDir(path, subDirTempPath2, selectedFileNode, fileName2, new FileInfo(path).Name, truncatedPath2, 2);
                                                 }
                                                 else
                                                 {
                                                     string subDirTempPath2 = path + "/" + folderName;
-                                                    int retVal = createTreeForSubDir(path, subDirTempPath2, parentNode25, folderName, new FileInfo(path).Name, truncatedPath2, 1);
+                                                    int retVal = createTreeForSubDir(path, subDirTempPath2, selectedFileNode, folderName, new FileInfo(path).Name, truncatedPath2, 1);
                                                     if (retVal == 2)
                                                     {
                                                         string GPath = path + "/" + folderName;
-                                                        Node parentNode27 = new Node(folderName, path, truncatedPath2, parentID, parentNode25.ID, 3, 0, GPath, 1);
-                                                        if (parentNode27 == null)
+                                                        Node labelNode = new Node(folderName, path, truncatedPath2, parentID, selectedFileNode.ID, 3, 0, GPath, 1);
+                                                        if (labelNode == null)
                                                         {
                                                             var alert = new NSAlert()
                                                             {
@@ -589,9 +585,9 @@ namespace MacMBoxExport
                                                         }
 
                                                         inputMboxFilesList.Add(path);
-                                                        parentNode27.State = 2;
-                                                        parentNode27.Parent = parentNode25;
-                                                        parentNode25.NodeList.Add(parentNode27);
+                                                        labelNode.State = Node.Checked;
+                                                        labelNode.Parent = selectedFileNode;
+                                                        selectedFileNode.NodeList.Add(labelNode);
                                                     }
                                                 }
                                             }
@@ -606,17 +602,17 @@ namespace MacMBoxExport
                                             {
                                                 fileName3 = defaultFolderList.Substring(index3 + 1);
                                                 string subDirTempPath3 = path + "/" + defaultFolderList;
-                                                createTreeForSubDir(path, subDirTempPath3, parentNode25, fileName3, new FileInfo(path).Name, truncatedPath2, 2);
+                                                createTreeForSubDir(path, subDirTempPath3, selectedFileNode, fileName3, new FileInfo(path).Name, truncatedPath2, 2);
                                             }
                                             else
                                             {
                                                 string subDirTempPath3 = path + "/" + defaultFolderList;
-                                                int retVal = createTreeForSubDir(path, subDirTempPath3, parentNode25, defaultFolderList, new FileInfo(path).Name, truncatedPath2, 1);
+                                                int retVal = createTreeForSubDir(path, subDirTempPath3, selectedFileNode, defaultFolderList, new FileInfo(path).Name, truncatedPath2, 1);
                                                 if (retVal == 2)
                                                 {
                                                     string GPath = path + "/" + defaultFolderList;
-                                                    Node parentNode27 = new Node(defaultFolderList, path, truncatedPath2, parentID, parentNode25.ID, 3, 0, GPath, 1);
-                                                    if (parentNode25 == null)
+                                                    Node labelNode = new Node(defaultFolderList, path, truncatedPath2, parentID, selectedFileNode.ID, 3, 0, GPath, 1);
+                                                    if (selectedFileNode == null)
                                                     {
                                                         var alert = new NSAlert()
                                                         {
@@ -630,9 +626,9 @@ namespace MacMBoxExport
                                                     }
 
                                                     inputMboxFilesList.Add(path);
-                                                    parentNode27.State = 2;
-                                                    parentNode27.Parent = parentNode25;
-                                                    parentNode25.NodeList.Add(parentNode27);
+                                                    labelNode.State = Node.Checked;
+                                                    labelNode.Parent = selectedFileNode;
+                                                    selectedFileNode.NodeList.Add(labelNode);
                                                 }
                                             }
                                         }
@@ -642,19 +638,19 @@ namespace MacMBoxExport
                             }
                             else
                             {
-                                if (C2 == 0) // If file doesn't have gmail labels then break. (In some cases files have gmail lables in second message)
+                                if (iMessageCount2 == 0) // If file doesn't have gmail labels then break. (In some cases files have gmail labels in second message)
                                     break;
                             }
                             this.BeginInvokeOnMainThread(() =>
                             {
                                 RefreshTab2();
                             });
-                            C2++;
+                            iMessageCount2++;
                             try
                             {
-                                DupeMessage2 = reader2.ReadNextMessage();
+                                message2 = reader2.ReadNextMessage();
                             }
-                            catch (Exception ex) { string exMessage = string.Format("{0} exception caught", ex); Log.WriteErrorLog(" " + exMessage + " in VC.FDFT2.010"); DupeMessage2 = reader2.ReadNextMessage(); continue; }
+                            catch (Exception ex) { string exMessage = string.Format("{0} exception caught", ex); Log.WriteErrorLog(" " + exMessage + " in VC.FDFT2.010"); message2 = reader2.ReadNextMessage(); continue; }
                         }
                         catch (Exception ex) { string exMessage = string.Format("{0} exception caught", ex); Log.WriteErrorLog(" " + exMessage + " in VC.FDFT2.011"); break; }
                     }
@@ -662,7 +658,7 @@ namespace MacMBoxExport
                     // GFlag is cleared only when no message carried labels.
                     if (GCount == 0)
                     {
-                        parentNode25.GFlag = 0;
+                        selectedFileNode.GFlag = 0;
                     }
                    
                     continue;

@@ -25,9 +25,8 @@ namespace MacMBoxExport
         {
             try
             {
-                Node parent;
                 int foundLevel = 0;
-                parent = tempObj;
+                Node parent = tempObj;
                 // parent moves to the deepest existing node matching the leading folders, and
                 // foundLevel holds how many matched.
                 int found = FindNode(ref parent, newStr, item, ref foundLevel);
@@ -37,7 +36,7 @@ namespace MacMBoxExport
                 if (parent == null && flag == 1)
                     return 2;
 
-                Node i, i2;
+                Node folderNode, parentNode;
 
                 try
                 {
@@ -65,8 +64,8 @@ namespace MacMBoxExport
                     Log.WriteErrorLog(" " + errorString + " in VC.CTFSD.002");
                 }
 
-                i = null;
-                i2 = null;
+                folderNode = null;
+                parentNode = null;
 
                 string[] subDir = getSubDirInfo(newStr, item);
 
@@ -80,8 +79,8 @@ namespace MacMBoxExport
                 // node "Old" is chained under the matched "Work".
                 if (found == 1) /// Only folder in list
                 {
-                    i2 = parent;
-                    i = parent;
+                    parentNode = parent;
+                    folderNode = parent;
                     for (int j = foundLevel; j < (subDir.Length - 1); j++)
                     {
                         int index = -1;
@@ -90,8 +89,8 @@ namespace MacMBoxExport
                         // The node path is item cut after this component, found past newStr and
                         // the components before it, e.g. "/Users/x/Mail/Work/Old".
                         string pathStr = item.Substring(0, index + subDir[j].Length);
-                        i = new Node(subDir[j], newStr, strRootG, (long)Node.Date.No, (long)Node.Date.No, 3, 0, pathStr, 1);
-                        if (i == null)
+                        folderNode = new Node(subDir[j], newStr, strRootG, (long)Node.Date.No, (long)Node.Date.No, 3, 0, pathStr, 1);
+                        if (folderNode == null)
                         {
                             NSAlert alert = new NSAlert()
                             {
@@ -103,12 +102,12 @@ namespace MacMBoxExport
                             Log.WriteErrorLog("FileInfo1: " + newStr + "FileInfo2: " + item + " Memory allocation error in VC.CTFSD.001");
                             return 1;
                         }
-                        i.State = Node.Checked;
-                        // Parent link and child list are set together, then i2 advances so the
-                        // next component nests under this one.
-                        i.Parent = i2;
-                        i2.NodeList.Add(i);
-                        i2 = i;
+                        folderNode.State = Node.Checked;
+                        // Parent link and child list are set together, then parentNode advances so
+                        // the next component nests under this one.
+                        folderNode.Parent = parentNode;
+                        parentNode.NodeList.Add(folderNode);
+                        parentNode = folderNode;
                     }
                 }
                 else /// File with dir list
@@ -116,9 +115,9 @@ namespace MacMBoxExport
                     // Nothing matched, so the chain is built under tempObj from the first
                     // component on. Components are added until one equals LName; if none does, the
                     // file name itself is also added as a folder node. If the first component
-                    // equals LName, i stays parent.
-                    i = parent;
-                    i2 = tempObj;
+                    // equals LName, folderNode stays parent.
+                    folderNode = parent;
+                    parentNode = tempObj;
                     foreach (string name in subDir)
                     {
                         if (name == LName)
@@ -127,10 +126,10 @@ namespace MacMBoxExport
                         // Searched past the previous node's path, so a later component that
                         // starts with this name is not taken for it.
                         if (item != null)
-                            index = item.IndexOf(name, i2 == tempObj ? newStr.Length : i2.strLabelPath.Length, StringComparison.Ordinal);
+                            index = item.IndexOf(name, parentNode == tempObj ? newStr.Length : parentNode.strLabelPath.Length, StringComparison.Ordinal);
                         string pathStr = item.Substring(0, index + name.Length);
-                        i = new Node(name, newStr, strRootG, (long)Node.Date.No, (long)Node.Date.No, 3, 0, pathStr, 1);
-                        if (i == null)
+                        folderNode = new Node(name, newStr, strRootG, (long)Node.Date.No, (long)Node.Date.No, 3, 0, pathStr, 1);
+                        if (folderNode == null)
                         {
                             NSAlert alert = new NSAlert()
                             {
@@ -142,10 +141,10 @@ namespace MacMBoxExport
                             Log.WriteErrorLog("FileInfo1: " + newStr + "FileInfo2: " + item + " Memory allocation error in VC.CTFSD.002");
                             return 1;
                         }
-                        i.State = Node.Checked;
-                        i.Parent = i2;
-                        i2.NodeList.Add(i);
-                        i2 = i;
+                        folderNode.State = Node.Checked;
+                        folderNode.Parent = parentNode;
+                        parentNode.NodeList.Add(folderNode);
+                        parentNode = folderNode;
                     }
                 }
 
@@ -186,14 +185,13 @@ namespace MacMBoxExport
 
                 }
 
-                // The file node goes under i, the last folder created or matched, and item is
-                // recorded once the node is attached.
+                // The file node goes under folderNode, the last folder created or matched, and
+                // item is recorded once the node is attached.
                 FileInfo fi = new FileInfo(item);
-                int indexFile = -1;
-                indexFile = item.LastIndexOf(fi.Name);
+                int indexFile = item.LastIndexOf(fi.Name);
                 string pathStrFile = item.Substring(0, indexFile + fi.Name.Length);
-                Node i1 = new Node(fi.Name, newStr, strRootG, (long)Node.Date.No, (long)Node.Date.No, 3, 0, pathStrFile, 1);
-                if (i1 == null)
+                Node fileNode = new Node(fi.Name, newStr, strRootG, (long)Node.Date.No, (long)Node.Date.No, 3, 0, pathStrFile, 1);
+                if (fileNode == null)
                 {
                     NSAlert alert = new NSAlert()
                     {
@@ -205,9 +203,9 @@ namespace MacMBoxExport
                     Log.WriteErrorLog(" Memory allocation error in VC.CTFSD.003");
                     return 1;
                 }
-                i1.State = Node.Checked;
-                i1.Parent = i;
-                i.NodeList.Add(i1);
+                fileNode.State = Node.Checked;
+                fileNode.Parent = folderNode;
+                folderNode.NodeList.Add(fileNode);
                 inputMboxFilesList.Add(item);
                 return 0;
             }
@@ -396,15 +394,15 @@ namespace MacMBoxExport
 
                 if (nodeTree.HasChildren)
                 {
-                    foreach (Node node11 in nodeTree.leaf)
+                    foreach (Node child in nodeTree.leaf)
                     {
-                        Tab2Table.ExpandItem(node11, false);
+                        Tab2Table.ExpandItem(child, false);
 
-                        if (node11.HasChildren)
+                        if (child.HasChildren)
                         {
-                            foreach (Node node12 in node11.leaf)
+                            foreach (Node grandChild in child.leaf)
                             {
-                                Tab2Table.ExpandItem(node12, false);
+                                Tab2Table.ExpandItem(grandChild, false);
                             }
                         }
                     }
@@ -482,8 +480,7 @@ namespace MacMBoxExport
                 Tab4DataSourceObj.Tab4TableList.Clear();
                 for (int j = 0; j < iFileCountForDisplay; j++)
                 {
-                    string tempStr;
-                    tempStr = TotMailCountList[j].ToString();
+                    string tempStr = TotMailCountList[j].ToString();
                     if (TotMailCountList[j] == 0)
                     {
                         
@@ -551,8 +548,7 @@ namespace MacMBoxExport
                 Tab4DataSourceObj.Tab4TableList.Clear();
                 for (int j = 0; j < iFileCountForDisplay; j++)
                 {
-                    string tempStr;
-                    tempStr = TotMailCountList[j].ToString();
+                    string tempStr = TotMailCountList[j].ToString();
                     if (TotMailCountList[j] == 0)
                     {
                         if (TotExportedCountList[j] != 0)
@@ -656,12 +652,11 @@ namespace MacMBoxExport
                         {
                             StopButton.Cell.BackgroundColor = NSColor.FromRgb(88, 156, 241);
                         }
-                        NSColor currentColor = NSColor.White;
                         // The coloured title is built from the title set above, so it has to come
                         // after that assignment or the old text would return.
                         NSRange titleRange = new NSRange(0, StopButton.Cell.Title.Length);
                         NSMutableAttributedString coloredTitle = new NSMutableAttributedString(StopButton.Cell.Title);
-                        coloredTitle.AddAttribute(NSStringAttributeKey.ForegroundColor, currentColor, titleRange);
+                        coloredTitle.AddAttribute(NSStringAttributeKey.ForegroundColor, NSColor.White, titleRange);
 
                         StopButton.Cell.AttributedTitle = coloredTitle;
                     }
@@ -674,17 +669,13 @@ namespace MacMBoxExport
 
                 Tab4ProgressBar.DoubleValue = 100;
 
-                string DestFolder;
-
-                DestFolder = "";
-                DestFolder = strDestFilePath;
                 NSAlert alert;
                 if (StopFlag)
                 {
                     alert = new NSAlert()
                     {
                         AlertStyle = NSAlertStyle.Informational,
-                        InformativeText = "MBOX Duplicate Removal Process aborted. Please check destination folder " + DestFolder,
+                        InformativeText = "MBOX Duplicate Removal Process aborted. Please check destination folder " + strDestFilePath,
                         Icon = NSImage.ImageNamed(NSImageName.Caution),
                         MessageText = "Conversion Aborted"
                     };
@@ -694,7 +685,7 @@ namespace MacMBoxExport
                     alert = new NSAlert()
                     {
                         AlertStyle = NSAlertStyle.Informational,
-                        InformativeText = "MBOX Duplicate Removal Process completed successfully. Please check destination folder " + DestFolder,
+                        InformativeText = "MBOX Duplicate Removal Process completed successfully. Please check destination folder " + strDestFilePath,
                         Icon = NSImage.ImageNamed(NSImageName.StatusAvailable),
                         MessageText = "Conversion Complete"
                     };
@@ -766,10 +757,9 @@ namespace MacMBoxExport
                         {
                             StopButton.Cell.BackgroundColor = NSColor.FromRgb(88, 156, 241);
                         }
-                        NSColor currentColor = NSColor.White;
                         NSRange titleRange = new NSRange(0, StopButton.Cell.Title.Length);
                         NSMutableAttributedString coloredTitle = new NSMutableAttributedString(StopButton.Cell.Title);
-                        coloredTitle.AddAttribute(NSStringAttributeKey.ForegroundColor, currentColor, titleRange);
+                        coloredTitle.AddAttribute(NSStringAttributeKey.ForegroundColor, NSColor.White, titleRange);
 
                         StopButton.Cell.AttributedTitle = coloredTitle;
                     }
@@ -782,15 +772,10 @@ namespace MacMBoxExport
 
                 Tab4ProgressBar.DoubleValue = 100;
 
-                string DestFolder;
-
-                DestFolder = "";
-                DestFolder = strDestFilePath;
-
                 NSAlert alert = new NSAlert()
                 {
                     AlertStyle = NSAlertStyle.Informational,
-                    InformativeText = "MBOX Duplicate Removal Process is not complete due to some error. Please check destination folder " + DestFolder,
+                    InformativeText = "MBOX Duplicate Removal Process is not complete due to some error. Please check destination folder " + strDestFilePath,
                     Icon = NSImage.ImageNamed(NSImageName.Caution),
                     MessageText = "Aborted"
                 };
@@ -1102,10 +1087,10 @@ namespace MacMBoxExport
             {
                 // Per-mail share of one file's slice, e.g. ProgressValue 25 over 200 mails gives
                 // 0.125.
-                IntermediateProgressValue = ((double)ProgressValue / (iTotalMailCount));
+                IntermediateProgressValue = ProgressValue / iTotalMailCount;
             }
             // Mails already exported are credited at once, e.g. 40 × 0.125 adds 5.
-            IntermediateProgress += (double)IntermediateProgressValue * iExportedMailCount;
+            IntermediateProgress += IntermediateProgressValue * iExportedMailCount;
         }
 	}
 }

@@ -78,7 +78,6 @@ namespace MacMBoxExport
 
                         FileInfo fileInfo;
 
-                        string fileName = "";
                         string folderName = "";
 
                         IntermediateProgress = 0;
@@ -92,8 +91,6 @@ namespace MacMBoxExport
                             // becomes "Inbox", which names both the output folder and the output
                             // file.
                             mboxFolderName = fileInfo.Name.Remove(fileInfo.Name.Length - fileInfo.Extension.Length, fileInfo.Extension.Length);
-                            fileName = fileInfo.Name;
-                            string fileExtension = fileInfo.Extension;
                             // Empty input files are marked "Skipped" with zero counts. Both file
                             // counters still advance, so the per-file lists stay aligned with
                             // iFileCount.
@@ -179,7 +176,6 @@ namespace MacMBoxExport
                             pos = strInput.LastIndexOf("/");
                             if (pos != -1)
                             {
-                                string strEmlFileName = strInput.Substring(pos + 1);
                                 strOutPutPath = strParentFolder + "/" + mboxFolderName + ".mbox";
                             }
                             else
@@ -236,13 +232,10 @@ namespace MacMBoxExport
 
                             IntermediateProgress = 0;
 
-                            string fileNameCut = "";
                             try
                             {
-                                FileInfo fileInfoCut01 = new FileInfo(strInput);
-                                fileNameCut = fileInfoCut01.Name;
-                                string fileExtension = fileInfoCut01.Extension;
-                                if (fileInfoCut01.Length <= 0)
+                                FileInfo inputFileInfo = new FileInfo(strInput);
+                                if (inputFileInfo.Length <= 0)
                                 {
                                     TotMailCountList.Insert(iFileCount, 0);
                                     TotExportedCountList.Insert(iFileCount, 0);
@@ -337,7 +330,7 @@ namespace MacMBoxExport
                                         bHasNext = false;
                                         break;
                                     }
-                                    else if ((m <= 10) && true)
+                                    else if (m <= 10)
                                     {
                                         bHasNext = true;
                                     }
@@ -445,8 +438,7 @@ namespace MacMBoxExport
 
                                     k++;
 
-                                    MapiMessage msg = null;
-                                    msg = MapiMessage.FromMailMessage(nextMessage, MapiConversionOptions.UnicodeFormat);
+                                    MapiMessage msg = MapiMessage.FromMailMessage(nextMessage, MapiConversionOptions.UnicodeFormat);
 
                                     // A true result means the message is a duplicate. It is
                                     // counted, because the "exported" counter holds the duplicates
@@ -466,7 +458,7 @@ namespace MacMBoxExport
                                         continue;
                                     }
 
-                                    #region affHYD014
+                                    #region WriteMessage
                                     try
                                     {
                                         // If reloading the temp copy fails, the error is logged and
@@ -507,7 +499,7 @@ namespace MacMBoxExport
                                         nextMessage = mboxReader.ReadNextMessage();
                                         continue;
                                     }
-                                    #endregion affHYD014
+                                    #endregion WriteMessage
 
                                     if (StopFlag)
                                     {
@@ -544,7 +536,7 @@ namespace MacMBoxExport
                                             bErrorHasNext = false;
                                             break;
                                         }
-                                        else if ((n <= 10) && true)
+                                        else if (n <= 10)
                                         {
                                             bErrorHasNext = true;
                                         }
@@ -591,16 +583,15 @@ namespace MacMBoxExport
                         {
                             IntermediateProgress = 0;
 
-                            FileInfo fileInfo01;
-                            string fileName_1 = "";
+                            FileInfo inputFileInfo;
+                            string inputFileName = "";
                             string fileFullPath = " ";
 
                             try
                             {
-                                fileInfo01 = new FileInfo(strInput);
-                                fileName_1 = fileInfo01.Name;
-                                string fileExtension = fileInfo01.Extension;
-                                if (fileInfo01.Length <= 0)
+                                inputFileInfo = new FileInfo(strInput);
+                                inputFileName = inputFileInfo.Name;
+                                if (inputFileInfo.Length <= 0)
                                 {
                                     TotMailCountList.Insert(iFileCount, 0);
                                     TotExportedCountList.Insert(iFileCount, 0);
@@ -609,7 +600,7 @@ namespace MacMBoxExport
                                     iFileCountForDisplay++;
                                     continue;
                                 }
-                                fileFullPath = fileName_1;
+                                fileFullPath = inputFileName;
                             }
                             catch (System.Exception ex)
                             {
@@ -639,7 +630,7 @@ namespace MacMBoxExport
                                     // In the label branch the output root is
                                     // dest/folderName/fileName, with the extension kept. Each
                                     // label becomes a subfolder under it.
-                                    strDestFilePathFinal = strDestFilePathFinal + "/" + folderName + "/" + fileInfo01.Name;
+                                    strDestFilePathFinal = strDestFilePathFinal + "/" + folderName + "/" + inputFileInfo.Name;
                                 }
 
                                 strIMAPCurPath = strDestFilePathFinal;
@@ -734,7 +725,7 @@ namespace MacMBoxExport
                                         bHasNext = false;
                                         break;
                                     }
-                                    else if ((m <= 10) && true)
+                                    else if (m <= 10)
                                     {
                                         bHasNext = true;
                                     }
@@ -842,9 +833,7 @@ namespace MacMBoxExport
                                                     // does one that only ends in these words.
                                                     labelStr = labelStr.Replace("X-Gmail-Labels:", "");
                                                     labelStr = Regex.Replace(labelStr, "(?<![^,])Important,", "");
-                                                    int unReadPos = labelStr.IndexOf(",Unread", 0);
                                                     labelStr = Regex.Replace(labelStr, ",Unread(?![^,])", "");
-                                                    int unReadPos1 = labelStr.IndexOf("Unread,", 0);
                                                     labelStr = Regex.Replace(labelStr, "(?<![^,])Unread,", "");
                                                     labelStr = Regex.Replace(labelStr, "(?<![^,])Archived,", "");
 
@@ -900,11 +889,11 @@ namespace MacMBoxExport
                                     #endregion Label
 
                                     #region GmailIndex
-                                    System.Collections.Generic.List<string> tempGmailList = new System.Collections.Generic.List<string>();
+                                    List<string> tempGmailList = new List<string>();
 
                                     for (int i = 0; i < gmailList.Count; i++)
                                     {
-                                        string gIndex  = (string)gmailList[i];
+                                        string gIndex = gmailList[i];
 
                                         // Only labels listed in inputListFullDirPath are written.
                                         // The strInput prefix and its slash are cut off, so
@@ -963,8 +952,7 @@ namespace MacMBoxExport
                                                 // characters plus ".msg".
                                                 if (filePath.Length > 250)
                                                 {
-                                                    string cutPath = "";
-                                                    cutPath = filePath.Remove(250, filePath.Length - 250);
+                                                    string cutPath = filePath.Remove(250, filePath.Length - 250);
                                                     filePath = cutPath + ".msg";
                                                     iCountForFileName = 0;
                                                     //if file exists
@@ -1064,7 +1052,7 @@ namespace MacMBoxExport
                                             bErrorHasNext = false;
                                             break;
                                         }
-                                        else if ((n <= 10) && true)
+                                        else if (n <= 10)
                                         {
                                             bErrorHasNext = true;
                                         }
@@ -1216,10 +1204,8 @@ namespace MacMBoxExport
         #region IMAP
         public int ReLoginImap(string IMAPEmail, string IMAPPass, string IMAPHost, string IMAPPort, string domain)
         {
-            int imapPort = 993;
-            // The default of 993 is always replaced. A non-numeric port throws here, outside the
-            // try, and reaches the caller.
-            imapPort = int.Parse(IMAPPort);
+            // A non-numeric port throws here, outside the try, and reaches the caller.
+            int imapPort = int.Parse(IMAPPort);
             try
             {
                 // The domain is appended as given only when the user name contains no "@".
@@ -1245,7 +1231,7 @@ namespace MacMBoxExport
 
             try
             {
-                string aa = imapClient.AccessToken;
+                _ = imapClient.AccessToken;
             }
             catch (Exception ex)
             {
@@ -1255,7 +1241,7 @@ namespace MacMBoxExport
 
             try
             {
-                var cConnection = imapClient.CurrentConnection;
+                _ = imapClient.CurrentConnection;
             }
             catch (Exception ex)
             {

@@ -736,7 +736,7 @@ namespace MacMBoxExport
                 }
                 try
                 {
-                    MapiRecipientCollection recipColl = ((MapiMessageItemBase)mapiMessageObj).Recipients;
+                    MapiRecipientCollection recipColl = mapiMessageObj.Recipients;
                     string toString = "";
                     int toCon = 0;
                     foreach (MapiRecipient recipient in recipColl)
@@ -894,8 +894,8 @@ namespace MacMBoxExport
         public string GetSavingName(MapiMessage mapiMessage, MailMessage mailMessages, int iFileNo)
         {
             string FileName = string.Empty;
-            string Subjectne = string.Empty;
-            string SubjectSo = string.Empty;
+            string strSubject = string.Empty;
+            string strSender = string.Empty;
             string dd = string.Empty;
             string mm = string.Empty;
             string yy = string.Empty;
@@ -905,23 +905,23 @@ namespace MacMBoxExport
             string ss = string.Empty;
             try
             {
-                // A null subject throws here. The error is logged and Subjectne stays empty, so
+                // A null subject throws here. The error is logged and strSubject stays empty, so
                 // the name is built without it.
                 if (((mailMessages.Subject)).ToString().Length > 0)
                 {
-                    Subjectne = ((mailMessages.Subject)).ToString();
-                    Subjectne = Subjectne.Trim();
-                    Subjectne = Subjectne.Replace(':', '_');
-                    Subjectne = Subjectne.Replace('*', '_');
-                    Subjectne = Subjectne.Replace('?', '_');
-                    Subjectne = Subjectne.Replace('>', '_');
-                    Subjectne = Subjectne.Replace('<', '_');
-                    Subjectne = Subjectne.Replace('|', '_');
-                    Subjectne = Subjectne.Replace('\"', '_');
-                    Subjectne = Subjectne.Replace('\\', '_');
-                    Subjectne = Subjectne.Replace('/', '_');
-                    Subjectne = Subjectne.Replace('\t', '_');
-                    Subjectne = Subjectne.Replace('\n', '_');
+                    strSubject = ((mailMessages.Subject)).ToString();
+                    strSubject = strSubject.Trim();
+                    strSubject = strSubject.Replace(':', '_');
+                    strSubject = strSubject.Replace('*', '_');
+                    strSubject = strSubject.Replace('?', '_');
+                    strSubject = strSubject.Replace('>', '_');
+                    strSubject = strSubject.Replace('<', '_');
+                    strSubject = strSubject.Replace('|', '_');
+                    strSubject = strSubject.Replace('\"', '_');
+                    strSubject = strSubject.Replace('\\', '_');
+                    strSubject = strSubject.Replace('/', '_');
+                    strSubject = strSubject.Replace('\t', '_');
+                    strSubject = strSubject.Replace('\n', '_');
                 }
             }
             catch (Exception ex1)
@@ -934,19 +934,19 @@ namespace MacMBoxExport
             {
                 if (((mailMessages.From)).ToString().Length > 0)
                 {
-                    SubjectSo = ((mailMessages.From)).ToString();
-                    SubjectSo.Trim();
-                    SubjectSo = SubjectSo.Replace(':', '_');
-                    SubjectSo = SubjectSo.Replace('*', '_');
-                    SubjectSo = SubjectSo.Replace('?', '_');
-                    SubjectSo = SubjectSo.Replace('>', '_');
-                    SubjectSo = SubjectSo.Replace('<', '_');
-                    SubjectSo = SubjectSo.Replace('|', '_');
-                    SubjectSo = SubjectSo.Replace('\"', '_');
-                    SubjectSo = SubjectSo.Replace('\\', '_');
-                    SubjectSo = SubjectSo.Replace('/', '_');
-                    SubjectSo = SubjectSo.Replace('\t', '_');
-                    SubjectSo = SubjectSo.Replace('\n', '_');
+                    strSender = ((mailMessages.From)).ToString();
+                    strSender.Trim();
+                    strSender = strSender.Replace(':', '_');
+                    strSender = strSender.Replace('*', '_');
+                    strSender = strSender.Replace('?', '_');
+                    strSender = strSender.Replace('>', '_');
+                    strSender = strSender.Replace('<', '_');
+                    strSender = strSender.Replace('|', '_');
+                    strSender = strSender.Replace('\"', '_');
+                    strSender = strSender.Replace('\\', '_');
+                    strSender = strSender.Replace('/', '_');
+                    strSender = strSender.Replace('\t', '_');
+                    strSender = strSender.Replace('\n', '_');
                 }
             }
             catch (Exception ex2)
@@ -981,23 +981,23 @@ namespace MacMBoxExport
 
             if (SelectedNamingCon == 0)
             {
-                FileName = Subjectne + "_" + dd + "-" + mm + "-" + yy;
+                FileName = strSubject + "_" + dd + "-" + mm + "-" + yy;
             }
             else if (SelectedNamingCon == 1)
             {
-                FileName = SubjectSo + "_" + Subjectne + "_" + yy + "-" + mm + "-" + dd;
+                FileName = strSender + "_" + strSubject + "_" + yy + "-" + mm + "-" + dd;
             }
             else if (SelectedNamingCon == 2)
             {
-                FileName = SubjectSo + "_" + Subjectne + "_" + dd + "-" + mm + "-" + yy;
+                FileName = strSender + "_" + strSubject + "_" + dd + "-" + mm + "-" + yy;
             }
             else if (SelectedNamingCon == 3)
             {
-                FileName = dd + "-" + mm + "-" + yy + "_" + SubjectSo + "_" + Subjectne;
+                FileName = dd + "-" + mm + "-" + yy + "_" + strSender + "_" + strSubject;
             }
             else if (SelectedNamingCon == 4)
             {
-                FileName = yy + "-" + mm + "-" + dd + " " + hh + "_" + mi + "_" + ss + "_" + SubjectSo + "_" + Subjectne;
+                FileName = yy + "-" + mm + "-" + dd + " " + hh + "_" + mi + "_" + ss + "_" + strSender + "_" + strSubject;
             }
             else if (SelectedNamingCon == 5)
             {
@@ -1006,15 +1006,15 @@ namespace MacMBoxExport
             }
             else if (SelectedNamingCon == 6)
             {
-                FileName = SubjectSo + "_" + yy + "-" + mm + "-" + dd + "-" + hh + mi;
+                FileName = strSender + "_" + yy + "-" + mm + "-" + dd + "-" + hh + mi;
             }
             else if (SelectedNamingCon == 7)
             {
-                FileName = mm + "-" + dd + "-" + yy + "_" + Subjectne + "_" + SubjectSo;
+                FileName = mm + "-" + dd + "-" + yy + "_" + strSubject + "_" + strSender;
             }
             else if (SelectedNamingCon == 8)
             {
-                FileName = yy + "-" + mm + "-" + dd + "_" + SubjectSo + "_" + Subjectne;
+                FileName = yy + "-" + mm + "-" + dd + "_" + strSender + "_" + strSubject;
             }
             else if (SelectedNamingCon == 9)
             {

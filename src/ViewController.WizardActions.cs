@@ -155,18 +155,17 @@ namespace MacMBoxExport
 				// 1 is the OK response of the open panel; cancelling adds nothing.
 				if (loadDialog.RunModal() == 1)
 				{
-					foreach (NSUrl fileName in loadDialog.Urls)
+					foreach (NSUrl folderUrl in loadDialog.Urls)
 					{
-						string nsTemp = fileName.Path, nsTemp2 = "";
-						nsTemp2 = nsTemp;
+						string strFolder = folderUrl.Path;
 						// Folder entries go into inputList with a "_D" suffix, while the table
 						// shows the plain path. File entries carry no suffix, so the duplicate
 						// check only matches an entry of the same kind.
-						nsTemp += "_D";
-						if (!FindFileInInputList(nsTemp))
+						string strEntry = strFolder + "_D";
+						if (!FindFileInInputList(strEntry))
 						{
-							inputList.Add(nsTemp);
-							Tab1DataSourceObj.Tab1TableList.Add(new Tab1Table(nsTemp2));
+							inputList.Add(strEntry);
+							Tab1DataSourceObj.Tab1TableList.Add(new Tab1Table(strFolder));
 						}
 					}
 					Tab1Table.DataSource = Tab1DataSourceObj;
@@ -223,29 +222,28 @@ namespace MacMBoxExport
 
 				if (loadDialog.RunModal() == 1)
 				{
-					foreach (NSUrl fileName in loadDialog.Urls)
+					foreach (NSUrl fileUrl in loadDialog.Urls)
 					{
-						string nsTemp = fileName.Path;
-						FileInfo fi1 = new FileInfo(nsTemp);
-						string devname = fi1.Name;
+						string strPath = fileUrl.Path;
+						string strName = new FileInfo(strPath).Name;
 						// Only the file name is checked, case-insensitively, for "mbox". The
 						// extension and the content are not checked.
-						if (devname.IndexOf("mbox", System.StringComparison.CurrentCultureIgnoreCase) == -1)
+						if (strName.IndexOf("mbox", System.StringComparison.CurrentCultureIgnoreCase) == -1)
 						{
 							new NSAlert()
 							{
 								AlertStyle = NSAlertStyle.Warning,
 								Icon = NSImage.ImageNamed(NSImageName.Caution),
 								MessageText = "Invalid File",
-								InformativeText = devname + " is not a valid mbox file."
+								InformativeText = strName + " is not a valid mbox file."
 							}.RunModal();
 						}
 						else
 						{
-							if (!FindFileInInputList(nsTemp))
+							if (!FindFileInInputList(strPath))
 							{
-								inputList.Add(nsTemp);
-								Tab1DataSourceObj.Tab1TableList.Add(new Tab1Table(nsTemp));
+								inputList.Add(strPath);
+								Tab1DataSourceObj.Tab1TableList.Add(new Tab1Table(strPath));
 							}
 						}
 					}
@@ -543,18 +541,17 @@ namespace MacMBoxExport
 								{
 									NextButton.Cell.BackgroundColor = NSColor.FromRgb(88, 156, 241);
 								}
-								var attributes = new NSDictionary<NSString, NSObject>(NSStringAttributeKey.ForegroundColor, NSColor.White);
 								// The range spans the whole title, so every character gets the
 								// white foreground color.
-								var myattrstring = new NSRange(0, NextButton.Cell.Title.Length);
-								var mutabletitle = new NSMutableAttributedString(NextButton.Cell.Title);
-								mutabletitle.AddAttribute(NSStringAttributeKey.ForegroundColor, attributes.ObjectForKey(NSStringAttributeKey.ForegroundColor), myattrstring);
-								NextButton.Cell.AttributedTitle = mutabletitle;
+								var titleRange = new NSRange(0, NextButton.Cell.Title.Length);
+								var coloredTitle = new NSMutableAttributedString(NextButton.Cell.Title);
+								coloredTitle.AddAttribute(NSStringAttributeKey.ForegroundColor, NSColor.White, titleRange);
+								NextButton.Cell.AttributedTitle = coloredTitle;
 							}
-							catch (Exception exx)
+							catch (Exception ex)
 							{
-								string strMessagexx = String.Format("{0} exception caught", exx);
-								Log.WriteErrorLog(" " + strMessagexx + " in VC.NBC.01010120");
+								string strMessage = String.Format("{0} exception caught", ex);
+								Log.WriteErrorLog(" " + strMessage + " in VC.NBC.01010120");
 							}
 						}
 						return;
@@ -644,16 +641,15 @@ namespace MacMBoxExport
 								{
 									StopButton.Cell.BackgroundColor = NSColor.FromRgb(88, 156, 241);
 								}
-								var attributes = new NSDictionary<NSString, NSObject>(NSStringAttributeKey.ForegroundColor, NSColor.White);
-								var myattrstring = new NSRange(0, StopButton.Cell.Title.Length);
-								var mutabletitle = new NSMutableAttributedString(StopButton.Cell.Title);
-								mutabletitle.AddAttribute(NSStringAttributeKey.ForegroundColor, attributes.ObjectForKey(NSStringAttributeKey.ForegroundColor), myattrstring);
-								StopButton.Cell.AttributedTitle = mutabletitle;
+								var titleRange = new NSRange(0, StopButton.Cell.Title.Length);
+								var coloredTitle = new NSMutableAttributedString(StopButton.Cell.Title);
+								coloredTitle.AddAttribute(NSStringAttributeKey.ForegroundColor, NSColor.White, titleRange);
+								StopButton.Cell.AttributedTitle = coloredTitle;
 							}
-							catch (Exception exx)
+							catch (Exception ex)
 							{
-								string strMessagexx = String.Format("{0} exception caught", exx);
-								Log.WriteErrorLog(" " + strMessagexx + " in VC.NBC.010101");
+								string strMessage = String.Format("{0} exception caught", ex);
+								Log.WriteErrorLog(" " + strMessage + " in VC.NBC.010101");
 							}
 						}
 						NextButton.Enabled = false;
@@ -693,9 +689,9 @@ namespace MacMBoxExport
 						DateTime nsDT = DateTime.Now;
 						// The entry at index 15 of the current culture's format list is used, so
 						// the folder name varies with locale.
-						string dt = nsDT.GetDateTimeFormats()[15].ToString();
+						string dt = nsDT.GetDateTimeFormats()[15];
 						// Each run writes into a new folder named destination/PRODUCTROOTDIR_time.
-						strDestFilePath = "" + strDestFilePathTab3 + "/" + Constants.PRODUCTROOTDIR + "_" + dt;
+						strDestFilePath = strDestFilePathTab3 + "/" + Constants.PRODUCTROOTDIR + "_" + dt;
 						try
 						{
 							System.IO.Directory.CreateDirectory(strDestFilePath);

@@ -107,15 +107,6 @@ namespace Foundation
 	{
 		public static readonly NSString ForegroundColor = new NSString("NSColor");
 	}
-
-	public class NSDictionary<TKey, TValue> : NSObject where TKey : NSObject where TValue : NSObject
-	{
-		readonly Dictionary<string, TValue> values = new Dictionary<string, TValue>();
-
-		public NSDictionary(TKey key, TValue value) { values[key.ToString()] = value; }
-
-		public TValue ObjectForKey(TKey key) => values.TryGetValue(key.ToString(), out TValue value) ? value : null;
-	}
 }
 
 namespace CoreGraphics

@@ -5,20 +5,20 @@ using Foundation;
 namespace MacMBoxExport
 {
 	/// <summary>
-	/// Outline source built around one root node, tdsNode. A null item stands for the outline's top
+	/// Outline source built around one root node, rootNode. A null item stands for the outline's top
 	/// level.
 	/// </summary>
 	public class Tab2TableDataSource : NSOutlineViewDataSource
 	{
-		protected Node tdsNode;
+		protected Node rootNode;
 
 		public Tab2TableDataSource()
 		{
 		}
 
-		public Tab2TableDataSource(Node tmpNode)
+		public Tab2TableDataSource(Node rootNode)
 		{
-			this.tdsNode = tmpNode;
+			this.rootNode = rootNode;
 		}
 
 		public override nint GetChildrenCount(NSOutlineView outlineView, NSObject item)
@@ -58,7 +58,7 @@ namespace MacMBoxExport
 						return false;
 				}
 				else
-					return tdsNode.HasChildren;
+					return rootNode.HasChildren;
 			}
 			catch (Exception err)
 			{
@@ -73,7 +73,7 @@ namespace MacMBoxExport
 			try
 			{
 				if (item == null)
-					return (NSString)tdsNode.Name;
+					return (NSString)rootNode.Name;
 				else if (item is Node node)
 					return (NSString)node.Name;
 				else
@@ -83,7 +83,7 @@ namespace MacMBoxExport
 			{
 				string message = string.Format("{0} exception caught", err);
 				Log.WriteErrorLog(" " + message + " in T2TDS.GetObjectValue");
-				return (NSString)tdsNode.Name;
+				return (NSString)rootNode.Name;
 			}
 		}
 
@@ -93,7 +93,7 @@ namespace MacMBoxExport
 			{
 				// Any failure here, including an index out of range, returns the root node.
 				if (item == null)
-					return tdsNode;
+					return rootNode;
 				else
 					return ((Node)item).NodeList[(int)childIndex];
 			}
@@ -101,7 +101,7 @@ namespace MacMBoxExport
 			{
 				string message = string.Format("{0} exception caught", err);
 				Log.WriteErrorLog(" " + message + " in T2TDS.GetChild");
-				return tdsNode;
+				return rootNode;
 			}
 		}
 	}

@@ -63,13 +63,12 @@ namespace MacMBoxExport
 		{
 			try
 			{
-				int state2 = state;
 				int change = 0;
 				if (node.HasChildren)
 				{
 					foreach (Node nodeObj in node.leaf)
 					{
-						if (state2 != nodeObj.State)
+						if (state != nodeObj.State)
 						{
 							change = 1;
 							break;
@@ -141,7 +140,6 @@ namespace MacMBoxExport
 					// Unchecked becomes Checked; Checked and Mixed become Unchecked.
 					checkbox.Activated += (sender, e) =>
 					{
-						var checkboxTemp = (NSButton)sender;
 						if (NodeObj.State == StateUnchecked)
 						{
 							NodeObj.State = StateChecked;

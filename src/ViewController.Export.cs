@@ -157,16 +157,6 @@ namespace MacMBoxExport
                             continue;
                         }
 
-                        try
-                        {
-                            bool vExist = Directory.Exists(strParentFolder);
-                        }
-                        catch (Exception ex)
-                        {
-                            string exStr = string.Format("{0} exception caught", ex);
-                            Log.WriteErrorLog(" " + exStr + " in VC.Th045");
-                        }
-
                         string strOutPutPath = string.Empty;
                         
                         try
@@ -347,7 +337,7 @@ namespace MacMBoxExport
 
                             // One temp path is reused for every message. Each save deletes any
                             // file already there first.
-                            string AttachmentsTempFilePath = Path.GetTempPath() + "/mac.msg";
+                            string strTempMsgPath = Path.GetTempPath() + "/mac.msg";
 
                             bool bMsgLinkedAlternateView = false;
                             while (nextMessage != null)
@@ -358,11 +348,11 @@ namespace MacMBoxExport
                                 {
                                     if (nextMessage.LinkedResources != null && nextMessage.LinkedResources.Count > 0)
                                     {
-                                        if (File.Exists(AttachmentsTempFilePath))
+                                        if (File.Exists(strTempMsgPath))
                                         {
-                                            File.Delete(AttachmentsTempFilePath);
+                                            File.Delete(strTempMsgPath);
                                         }
-                                        nextMessage.Save(AttachmentsTempFilePath, SaveOptions.DefaultMsg);
+                                        nextMessage.Save(strTempMsgPath, SaveOptions.DefaultMsg);
                                         bMsgLinkedAlternateView = true;
                                     }
 
@@ -374,11 +364,11 @@ namespace MacMBoxExport
                                             {
                                                 if(alternateView.LinkedResources.Count > 0)
                                                 {
-                                                    if (File.Exists(AttachmentsTempFilePath))
+                                                    if (File.Exists(strTempMsgPath))
                                                     {
-                                                        File.Delete(AttachmentsTempFilePath);
+                                                        File.Delete(strTempMsgPath);
                                                     }
-                                                    nextMessage.Save(AttachmentsTempFilePath, SaveOptions.DefaultMsg);
+                                                    nextMessage.Save(strTempMsgPath, SaveOptions.DefaultMsg);
                                                     bMsgLinkedAlternateView = true;
                                                     break;
                                                 }
@@ -470,11 +460,11 @@ namespace MacMBoxExport
                                             #region LinkResourceFailCatch
                                             try
                                             {
-                                                MailMessage message = MailMessage.Load(AttachmentsTempFilePath);
+                                                MailMessage message = MailMessage.Load(strTempMsgPath);
 
                                                 finalMboxWriter.WriteMessage(message);
 
-                                                File.Delete(AttachmentsTempFilePath);
+                                                File.Delete(strTempMsgPath);
                                                 bMsgLinkedAlternateView = false;
                                             }
                                             catch (Exception ex)
@@ -642,16 +632,6 @@ namespace MacMBoxExport
                                 string exStr = string.Format("{0} exception caught", ex);
                                 Log.WriteErrorLog(" " + exStr + " in VC.Th056");
                                 continue;
-                            }
-
-                            try
-                            {
-                                bool vExist = Directory.Exists(strDestFilePathFinal);
-                            }
-                            catch (Exception ex)
-                            {
-                                string exStr = string.Format("{0} exception caught", ex);
-                                Log.WriteErrorLog(" " + exStr + " in VC.Th057");
                             }
 
                             MboxrdStorageReader mboxReader = null;

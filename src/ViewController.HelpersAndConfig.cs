@@ -891,7 +891,7 @@ namespace MacMBoxExport
         /// pattern chosen by SelectedNamingCon. Values 0 to 9 are handled, and any other value
         /// gives an empty string. Date parts are not zero-padded: day 5 and month 3 give "5-3".
         /// </summary>
-        public string GetSavingName(MapiMessage mapiMessage, MailMessage mailMessages, int iFileNo)
+        public string GetSavingName(MapiMessage mapiMessage, MailMessage mailMessage, int iFileNo)
         {
             string FileName = string.Empty;
             string strSubject = string.Empty;
@@ -907,9 +907,9 @@ namespace MacMBoxExport
             {
                 // A null subject throws here. The error is logged and strSubject stays empty, so
                 // the name is built without it.
-                if (((mailMessages.Subject)).ToString().Length > 0)
+                if (((mailMessage.Subject)).ToString().Length > 0)
                 {
-                    strSubject = ((mailMessages.Subject)).ToString();
+                    strSubject = ((mailMessage.Subject)).ToString();
                     strSubject = strSubject.Trim();
                     strSubject = strSubject.Replace(':', '_');
                     strSubject = strSubject.Replace('*', '_');
@@ -932,9 +932,9 @@ namespace MacMBoxExport
 
             try
             {
-                if (((mailMessages.From)).ToString().Length > 0)
+                if (((mailMessage.From)).ToString().Length > 0)
                 {
-                    strSender = ((mailMessages.From)).ToString();
+                    strSender = ((mailMessage.From)).ToString();
                     strSender.Trim();
                     strSender = strSender.Replace(':', '_');
                     strSender = strSender.Replace('*', '_');
@@ -970,12 +970,12 @@ namespace MacMBoxExport
             {
                 string innerMessage3 = string.Format("{0} exception caught", ex3);
 
-                dd = (mailMessages.Date).Day.ToString();
-                mm = (mailMessages.Date).Month.ToString();
-                yy = (mailMessages.Date).Year.ToString();
-                hh = (mailMessages.Date).Hour.ToString();
-                mi = (mailMessages.Date).Minute.ToString();
-                ss = (mailMessages.Date).Second.ToString();
+                dd = (mailMessage.Date).Day.ToString();
+                mm = (mailMessage.Date).Month.ToString();
+                yy = (mailMessage.Date).Year.ToString();
+                hh = (mailMessage.Date).Hour.ToString();
+                mi = (mailMessage.Date).Minute.ToString();
+                ss = (mailMessage.Date).Second.ToString();
                 Log.WriteErrorLog(" " + innerMessage3 + " in GetSavingName03 func");
             }
 

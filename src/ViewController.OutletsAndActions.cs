@@ -32,8 +32,7 @@ namespace MacMBoxExport
 			// "out/report1.pdf". A name shorter than four characters makes Remove throw.
 			string str = strFile.Remove(strFile.Length - 4);
 			str = str + "1" + ".pdf";
-			String src = (strFile);
-			PdfDocument pdfDoc = new PdfDocument(new PdfReader(src), new PdfWriter(str));
+			PdfDocument pdfDoc = new PdfDocument(new PdfReader(strFile), new PdfWriter(str));
 			try
 			{
 				PdfCanvas canvas = new PdfCanvas(pdfDoc.GetFirstPage().NewContentStreamBefore(), new PdfResources(), pdfDoc);

@@ -133,7 +133,7 @@ namespace MacMBoxExport
 
                         strParentFolder = strDestFilePath;
                         // A file that takes the Gmail label branch below writes only .msg files.
-                        bool bLabelFile = inputListFinGTakeFlag[iFileCount] == 1 && bDefaultFolder;
+                        bool bLabelFile = inputListFinGFlag[iFileCount] == 1 && bDefaultFolder;
 
                         try
                         {
@@ -206,18 +206,18 @@ namespace MacMBoxExport
                         // A label-flagged file normally takes the Gmail label branch below. When
                         // bDefaultFolder is false, the flag is dropped to 0 here so the file takes
                         // the plain duplicate-removal branch. The flag is then set back to 1
-                        // inside that branch, so inputListFinGTakeFlag keeps its value.
-                        if (inputListFinGTakeFlag[iFileCount] == 1 && !bDefaultFolder)
+                        // inside that branch, so inputListFinGFlag keeps its value.
+                        if (inputListFinGFlag[iFileCount] == 1 && !bDefaultFolder)
                         {
-                            inputListFinGTakeFlag[iFileCount] = 0;
+                            inputListFinGFlag[iFileCount] = 0;
                             bCheckFolder = true;
                         }
 
-                        if (inputListFinGTakeFlag[iFileCount] == 0)
+                        if (inputListFinGFlag[iFileCount] == 0)
                         {
                             if (bCheckFolder)
                             {
-                                inputListFinGTakeFlag[iFileCount] = 1;
+                                inputListFinGFlag[iFileCount] = 1;
                             }
 
                             IntermediateProgress = 0;

@@ -16,20 +16,20 @@ namespace MacMBoxExport
 	public partial class ViewController : NSViewController
 	{
         /// <summary>
-        /// Adds mailbox file item, which lies under directory newStr, to the tree below tempObj,
-        /// creating folder nodes for components not yet present. Returns 0 when the file node was
-        /// added and item appended to inputMboxFilesList, 1 when nothing was added or an exception
-        /// was caught, and 2 for the case below.
+        /// Adds mailbox file item, which lies under directory rootPath, to the tree below
+        /// startNode, creating folder nodes for components not yet present. Returns 0 when the file
+        /// node was added and item appended to inputMboxFilesList, 1 when nothing was added or an
+        /// exception was caught, and 2 for the case below.
         /// </summary>
-        public int createTreeForSubDir(string newStr, string item, Node tempObj, string LName, string FName, string strRootG, int flag)
+        public int createTreeForSubDir(string rootPath, string item, Node startNode, string leafName, string FName, string strRootG, int flag)
         {
             try
             {
                 int foundLevel = 0;
-                Node parent = tempObj;
+                Node parent = startNode;
                 // parent moves to the deepest existing node matching the leading folders, and
                 // foundLevel holds how many matched.
-                int found = FindNode(ref parent, newStr, item, ref foundLevel);
+                int found = FindNode(ref parent, rootPath, item, ref foundLevel);
 
                 // With flag 1, a path whose first folder is not in the tree is rejected before
                 // anything is added.
@@ -67,7 +67,7 @@ namespace MacMBoxExport
                 folderNode = null;
                 parentNode = null;
 
-                string[] subDir = getSubDirInfo(newStr, item);
+                string[] subDir = getSubDirInfo(rootPath, item);
 
                 if (subDir == null)
                     return 1;
@@ -85,11 +85,11 @@ namespace MacMBoxExport
                     {
                         int index = -1;
                         if (item != null)
-                            index = item.IndexOf(subDir[j], (newStr + "/" + string.Join("/", subDir, 0, j)).Length, StringComparison.Ordinal);
-                        // The node path is item cut after this component, found past newStr and
+                            index = item.IndexOf(subDir[j], (rootPath + "/" + string.Join("/", subDir, 0, j)).Length, StringComparison.Ordinal);
+                        // The node path is item cut after this component, found past rootPath and
                         // the components before it, e.g. "/Users/x/Mail/Work/Old".
                         string pathStr = item.Substring(0, index + subDir[j].Length);
-                        folderNode = new Node(subDir[j], newStr, strRootG, (long)Node.Date.No, (long)Node.Date.No, 3, 0, pathStr, 1);
+                        folderNode = new Node(subDir[j], rootPath, strRootG, (long)Node.Date.No, (long)Node.Date.No, 3, 0, pathStr, 1);
                         if (folderNode == null)
                         {
                             NSAlert alert = new NSAlert()
@@ -99,7 +99,7 @@ namespace MacMBoxExport
                                 MessageText = "Memory allocation error during dir2 Tree creation."
                             };
                             alert.RunModal();
-                            Log.WriteErrorLog("FileInfo1: " + newStr + "FileInfo2: " + item + " Memory allocation error in VC.CTFSD.001");
+                            Log.WriteErrorLog("FileInfo1: " + rootPath + "FileInfo2: " + item + " Memory allocation error in VC.CTFSD.001");
                             return 1;
                         }
                         folderNode.State = Node.Checked;
@@ -112,23 +112,23 @@ namespace MacMBoxExport
                 }
                 else /// File with dir list
                 {
-                    // Nothing matched, so the chain is built under tempObj from the first
-                    // component on. Components are added until one equals LName; if none does, the
-                    // file name itself is also added as a folder node. If the first component
-                    // equals LName, folderNode stays parent.
+                    // Nothing matched, so the chain is built under startNode from the first
+                    // component on. Components are added until one equals leafName; if none does,
+                    // the file name itself is also added as a folder node. If the first component
+                    // equals leafName, folderNode stays parent.
                     folderNode = parent;
-                    parentNode = tempObj;
+                    parentNode = startNode;
                     foreach (string name in subDir)
                     {
-                        if (name == LName)
+                        if (name == leafName)
                             break;
                         int index = -1;
                         // Searched past the previous node's path, so a later component that
                         // starts with this name is not taken for it.
                         if (item != null)
-                            index = item.IndexOf(name, parentNode == tempObj ? newStr.Length : parentNode.strLabelPath.Length, StringComparison.Ordinal);
+                            index = item.IndexOf(name, parentNode == startNode ? rootPath.Length : parentNode.strLabelPath.Length, StringComparison.Ordinal);
                         string pathStr = item.Substring(0, index + name.Length);
-                        folderNode = new Node(name, newStr, strRootG, (long)Node.Date.No, (long)Node.Date.No, 3, 0, pathStr, 1);
+                        folderNode = new Node(name, rootPath, strRootG, (long)Node.Date.No, (long)Node.Date.No, 3, 0, pathStr, 1);
                         if (folderNode == null)
                         {
                             NSAlert alert = new NSAlert()
@@ -138,7 +138,7 @@ namespace MacMBoxExport
                                 MessageText = "Memory allocation error during dir3 Tree creation."
                             };
                             alert.RunModal();
-                            Log.WriteErrorLog("FileInfo1: " + newStr + "FileInfo2: " + item + " Memory allocation error in VC.CTFSD.002");
+                            Log.WriteErrorLog("FileInfo1: " + rootPath + "FileInfo2: " + item + " Memory allocation error in VC.CTFSD.002");
                             return 1;
                         }
                         folderNode.State = Node.Checked;
@@ -152,13 +152,13 @@ namespace MacMBoxExport
 
                 int lengthOfItem = item.Length;
 
-                string tempDirStr = newStr;
+                string tempDirStr = rootPath;
 
-                int lastSlashIndex = newStr.LastIndexOf("/", StringComparison.Ordinal);
+                int lastSlashIndex = rootPath.LastIndexOf("/", StringComparison.Ordinal);
 
-                if (lastSlashIndex == (newStr.Length - 1))
+                if (lastSlashIndex == (rootPath.Length - 1))
                 {
-                    tempDirStr = newStr.Remove(newStr.Length - 1);
+                    tempDirStr = rootPath.Remove(rootPath.Length - 1);
                     lastSlashIndex = tempDirStr.LastIndexOf("/", StringComparison.Ordinal);
                 }
 
@@ -190,7 +190,7 @@ namespace MacMBoxExport
                 FileInfo fi = new FileInfo(item);
                 int indexFile = item.LastIndexOf(fi.Name);
                 string pathStrFile = item.Substring(0, indexFile + fi.Name.Length);
-                Node fileNode = new Node(fi.Name, newStr, strRootG, (long)Node.Date.No, (long)Node.Date.No, 3, 0, pathStrFile, 1);
+                Node fileNode = new Node(fi.Name, rootPath, strRootG, (long)Node.Date.No, (long)Node.Date.No, 3, 0, pathStrFile, 1);
                 if (fileNode == null)
                 {
                     NSAlert alert = new NSAlert()
@@ -263,7 +263,7 @@ namespace MacMBoxExport
 
                 int i = 0;
                 foundLevel = 0;
-                Node tempNode1 = null;
+                Node lastFound = null;
                 for (; i < (numOfFolders - 1); i++)
                 {
                     found = 0;
@@ -273,13 +273,13 @@ namespace MacMBoxExport
                         found = 0;
                         break;
                     }
-                    tempNode1 = node;
+                    lastFound = node;
                     foundLevel = foundLevel + 1;
                 }
 
                 if (foundLevel > 0)
                 {
-                    node = tempNode1;
+                    node = lastFound;
                     return 1;
                 }
                 return 0;
@@ -315,7 +315,7 @@ namespace MacMBoxExport
 
                 int i = 0;
                 foundLevel = 0;
-                Node tempNode1 = null;
+                Node lastFound = null;
                 // The walk stops at the first component not found and tries no later ones, so
                 // foundLevel counts only a matching leading prefix.
                 for (; i < (numOfFolders - 1); i++)
@@ -327,13 +327,13 @@ namespace MacMBoxExport
                         found = 0;
                         break;
                     }
-                    tempNode1 = node;
+                    lastFound = node;
                     foundLevel = foundLevel + 1;
                 }
 
                 if (foundLevel > 0)
                 {
-                    node = tempNode1;
+                    node = lastFound;
                     return 1;
                 }
                 return 0;
@@ -366,8 +366,8 @@ namespace MacMBoxExport
                 {
                     foreach (Node n in node.leaf)
                     {
-                        Node n1 = searchFolder(n, folder, ref found);
-                        if (found == 1) return n1;
+                        Node match = searchFolder(n, folder, ref found);
+                        if (found == 1) return match;
                     }
                 }
                 return null;

@@ -494,8 +494,8 @@ namespace MacMBoxExport
 						// nodeTree, so items from a previous pass are not carried over.
 						inputListFin.Clear();
 						inputListFinRoot.Clear();
-						inputListFinGTakeName.Clear();
-						inputListFinGTakeFlag.Clear();
+						inputListFinName.Clear();
+						inputListFinGFlag.Clear();
 						inputListFullDirPath.Clear();
 
 						GetSelectedItems(nodeTree);

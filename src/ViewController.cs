@@ -34,8 +34,8 @@ namespace MacMBoxExport
 		// What GetSelectedItems picked from the tree, index-aligned per file.
 		List<string> inputListFin = new List<string>();
 		List<string> inputListFinRoot = new List<string>();
-		List<int> inputListFinGTakeFlag = new List<int>();
-		List<string> inputListFinGTakeName = new List<string>();
+		List<int> inputListFinGFlag = new List<int>();
+		List<string> inputListFinName = new List<string>();
 		List<string> inputListFullDirPath = new List<string>();
 
 		// Tab3 options.
@@ -210,8 +210,8 @@ namespace MacMBoxExport
 					{
 						inputListFin.Add(child.strPath);
 						inputListFinRoot.Add(child.strRootLabelPath);
-						inputListFinGTakeFlag.Add(child.GFlag);
-						inputListFinGTakeName.Add(child.Name);
+						inputListFinGFlag.Add(child.GFlag);
+						inputListFinName.Add(child.Name);
 					}
 					else if (child.itemFlag == 3 && child.State == Node.Checked)
 					{

@@ -45,13 +45,9 @@ namespace Aspose.Email.Mapi
 	{
 	}
 
-	public class MapiMessageItemBase
+	public class MapiMessage
 	{
 		public MapiRecipientCollection Recipients { get; } = new MapiRecipientCollection();
-	}
-
-	public class MapiMessage : MapiMessageItemBase
-	{
 		public DateTime DeliveryTime { get; private set; }
 		public string Subject { get; private set; }
 		public string Body { get; private set; }
